@@ -1,0 +1,11 @@
+namespace Api.DTO.Response.Auth;
+
+public record LoginTokenResponse
+{
+    public string AccessToken { get; set; }
+    public string RefreshToken { get; set; }
+    public DateTime AccessTokenExpiration { get; set; }
+    public bool IsNewUser { get; set; }
+    public BasicUserDto User { get; set; } = null!;
+
+}

@@ -1,0 +1,12 @@
+using TORLERO.Core.Repositories.Cache;
+using ReactiveUI;
+using Splat;
+
+namespace TORLERO.Core.Contracts;
+
+public interface IAppState: IReactiveObject, IEnableLogger
+{
+    bool IsLoggedIn { get; set; }
+    
+    bool OfflineMode { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace TORLERO.Core.Contracts;
+
+public interface IHostService
+{
+    bool IsHostReachable(string host);
+}

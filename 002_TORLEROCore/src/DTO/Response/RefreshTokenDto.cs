@@ -1,0 +1,9 @@
+using System;
+
+namespace TORLERO.Core.DTO.Response;
+
+public class RefreshTokenDto
+{
+    public Guid Id { get; set; }
+    public string PlainToken { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace TORLERO.Core.Exceptions;
+
+public class ForbiddenRequestException : RestApiException
+{
+    public ForbiddenRequestException(string msg) : base(msg)
+    {
+    }
+}

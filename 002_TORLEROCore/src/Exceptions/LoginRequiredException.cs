@@ -1,0 +1,8 @@
+namespace TORLERO.Core.Exceptions;
+
+public class LoginRequiredException : System.Exception
+{
+    public LoginRequiredException()
+    {
+    }
+}

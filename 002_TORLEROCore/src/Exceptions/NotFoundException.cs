@@ -1,0 +1,9 @@
+namespace TORLERO.Core.Exceptions;
+
+public class NotFoundException : RestApiException
+{
+   
+    public NotFoundException()
+    {
+    }
+}

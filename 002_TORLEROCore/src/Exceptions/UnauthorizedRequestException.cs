@@ -1,0 +1,8 @@
+namespace TORLERO.Core.Exceptions;
+
+public class UnauthorizedRequestException : System.Exception
+{
+    public UnauthorizedRequestException()
+    {
+    }
+}

@@ -1,0 +1,5 @@
+namespace MyDay;
+
+public partial class TasksPage : ContentPage
+{
+}

@@ -1,0 +1,6 @@
+using Microsoft.Maui.Controls;
+
+namespace MyDay.Views;
+
+public partial class TodosDetailPage : ContentPage
+{}

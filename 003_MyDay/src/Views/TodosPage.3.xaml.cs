@@ -1,0 +1,15 @@
+namespace MyDay.Views;
+
+[XamlFilePath("Views\\TodosPage.xaml")]
+public partial class TodosPage : ContentPage
+{
+    #region nested types.
+
+    #region classes.
+
+    private sealed partial class PageHelper
+    {
+    }
+    #endregion classes.
+    #endregion nested types.
+}

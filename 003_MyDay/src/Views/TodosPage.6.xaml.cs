@@ -1,0 +1,7 @@
+using Microsoft.Maui.Controls;
+
+namespace MyDay.Views;
+
+public partial class TodosPage : ContentPage
+{
+}

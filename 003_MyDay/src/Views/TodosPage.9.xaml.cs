@@ -1,0 +1,11 @@
+using Microsoft.Maui.Controls;
+
+namespace MyDay.Views
+{
+    public partial class TodosPage : ContentPage
+    {
+        private sealed partial class PageHelper
+        {
+        }
+    }
+}
