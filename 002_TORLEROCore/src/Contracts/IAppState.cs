@@ -1,4 +1,3 @@
-using TORLERO.Core.Repositories.Cache;
 using ReactiveUI;
 using Splat;
 

@@ -18,6 +18,7 @@ public static class StartupExtensions
 
     public static void AddRestClient(this IServiceCollection services, IConfigurationSection config)
     {
+        services.Configure<RestClientOptions>(config);
         services.AddSingleton<IRestClient, ObservableRestClient>();
         services.AddTransient<ErrorHandledRestClient>();
     }

@@ -3,8 +3,12 @@ using TORLERO.Core.DTO.Response;
 
 namespace TORLERO.Core.Models
 {
-    public struct SessionData
+    public class SessionData
     {
+        public SessionData()
+        {
+        }
+
         public string AccessToken { get; set; }
         public string RefreshToken { get; set; }
         public DateTime AccessTokenExpiresOn { get; set; }

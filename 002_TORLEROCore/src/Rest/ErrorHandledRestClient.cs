@@ -4,7 +4,6 @@ using System.Reactive.Linq;
 using TORLERO.Core.Contracts;
 using TORLERO.Core.Exceptions;
 using TORLERO.Core.Extensions;
-using RestSharp;
 
 namespace TORLERO.Core.Rest
 {
@@ -50,7 +49,7 @@ namespace TORLERO.Core.Rest
                 .CatchAlert<T, ForbiddenRequestException>(_interactionHelper)
                 .CatchAlert<T, UnauthorizedAccessException>(_interactionHelper)
                 .CatchAlert<T, RequestValidationException>(_interactionHelper)
-                .CatchSilent<T, InvalidOperationException>(_interactionHelper);
+                .CatchSilent<T, InvalidOperationException>();
         }
     }
 }

@@ -21,7 +21,6 @@ using RestSharp.Serialization;
 using System.Net;
 using TORLERO.Core.Auth;
 using TORLERO.Core.DTO.Response;
-using TORLERO.Core.Helpers;
 using TORLERO.Core.Extensions;
 using TORLERO.Core.DTO.Request;
 using Api.DTO.Requests;
@@ -77,9 +76,9 @@ namespace TORLERO.Core.Rest
             _restClient = new RestClient(options.Value.BaseUrl);
 
             _sessionService.WhenAnyValue(x => x.Data)
-                .Do(data => AccessToken = data.AccessToken)
-                .Do(data => AccessTokenExpiresOn = data.AccessTokenExpiresOn)
-                .Do(data => RefreshToken = data.RefreshToken)
+                .Do(data => AccessToken = data?.AccessToken)
+                .Do(data => AccessTokenExpiresOn = data?.AccessTokenExpiresOn ?? default)
+                .Do(data => RefreshToken = data?.RefreshToken)
                 .Subscribe();
 
             _sessionService.WhenAnyValue(x => x.ClientCredentials)
@@ -284,7 +283,7 @@ namespace TORLERO.Core.Rest
                     && !(bodyParams.First() is BodyParam))
                 {
                     requestBody = JsonConvert.SerializeObject(bodyParams.First());
-                    request.AddJsonBody(bodyParams.First());
+                    request.AddParameter("application/json", requestBody, ParameterType.RequestBody);
                 }
                 else
                 {

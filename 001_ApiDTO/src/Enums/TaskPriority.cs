@@ -1,0 +1,6 @@
+namespace Database.Enums;
+
+public enum TaskPriority
+{
+    Low, Medium, High
+}

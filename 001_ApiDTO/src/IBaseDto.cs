@@ -1,0 +1,5 @@
+namespace Api.DTO;
+
+public interface IBaseDto
+{
+}

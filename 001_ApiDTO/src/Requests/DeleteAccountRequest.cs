@@ -1,0 +1,5 @@
+namespace Api.DTO.Requests;
+
+public record DeleteAccountRequest
+{
+}
