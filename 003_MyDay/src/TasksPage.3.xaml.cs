@@ -1,8 +1,4 @@
 using MyDay.Controls;
-using MyDay.Stores.Dialog;
-using MyDay.Tasks;
-using Syncfusion.Maui.ListView;
-using MyDay.Settings;
 using MyDay.Services;
 using Plugin.Maui.Audio;
 using Microsoft.Maui.Controls.Shapes;
@@ -11,11 +7,6 @@ namespace MyDay;
 
 public partial class TasksPage : ContentPage
 {
-    public TasksPage()
-    {
-        InitializeComponent();
-    }
-
     private DataTemplate CreateTaskItemTemplate()
     {
         // The factory runs once per realized item, so each card gets its own views and its own
@@ -119,14 +110,5 @@ public partial class TasksPage : ContentPage
                 }
             };
         });
-    }
-
-    private string GetFontResource(string key)
-    {
-        if (Resources.TryGetValue(key, out var value))
-            return (string)value;
-        // Falls back to app-wide resources; a key found in neither throws, and a non-string value
-        // fails the cast.
-        return (string)Application.Current.Resources[key];
     }
 }

@@ -5,7 +5,6 @@ using Microsoft.Maui.Graphics;
 
 namespace MyDay;
 
-[XamlFilePath("Views\\TasksPage.xaml")]
 public partial class TasksPage : ContentPage
 {
 	private object LoadTaskItemTemplate()

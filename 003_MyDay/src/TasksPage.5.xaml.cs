@@ -35,6 +35,10 @@ public partial class TasksPage: ContentPage
         };
         // Without this, the fields default to row 0 and overlap the header.
         Grid.SetRow(fieldsLayout, 2);
+        // The sheet is bound to the page's view model: what is typed here is the NewTask that done adds.
+        var newTaskEntry = new Entry { Placeholder = "Task name", TextColor = Colors.White };
+        newTaskEntry.SetBinding(Entry.TextProperty, nameof(TasksViewModel.NewTask));
+        fieldsLayout.Children.Add(newTaskEntry);
 
         // A missing resource key or a value of another type throws when the template is applied.
         return new Grid

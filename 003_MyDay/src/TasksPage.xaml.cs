@@ -19,7 +19,12 @@ public partial class TasksPage : ContentPage
 
 	public TasksPage()
 	{
+		tasksVM = CoreApp.Instance.GetService<TasksViewModel>();
+		BindingContext = tasksVM;
 		InitializeComponent();
+		// The XAML names the item templates; their rows are built in code
+		TaskListViewDataTemplate.LoadTemplate = CreateTaskItemTemplate().LoadTemplate;
+		TaskGridViewDataTemplate.LoadTemplate = LoadTaskItemTemplate;
 	}
 
 

@@ -19,6 +19,7 @@ namespace MyDay.Data
             services.AddScoped<TodoManager>();
             services.AddTransient<IntroViewModel>();
             services.AddTransient<TodosViewModel>();
+            services.AddTransient<TasksViewModel>();
             services.AddTransient<SignupViewModel>();
             services.AddTransient<WelcomeViewModel>();
             services.AddTransient<LoginViewModel>();
