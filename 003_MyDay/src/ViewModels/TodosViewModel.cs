@@ -1,9 +1,9 @@
 using System.Collections.ObjectModel;
+using DynamicData;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
-using CommunityToolkit.Maui.Views;
 using Api.DTO.Requests;
 using Plugin.Maui.Audio;
 
@@ -209,11 +209,11 @@ namespace MyDay.ViewModels
                     for (int i = 0; i < todos.Count; i++)
                     {
                         Todo todo = todos[i];
-                        List<Step>? todoSteps = await _stepRepo.Get(s => s.TodoId == todo.TodoId);
+                        List<Step>? todoSteps = await _stepRepo.Get(s => s.TodoId == todo.TodoId, s => s.Id);
                         todo.Steps = new ObservableCollection<Step>(todoSteps);
                     }
 
-                    if (SelectedSortDirection == SortDirection.Ascending)
+                    if (SelectedSortDirection == SortDirection.ACS)
                     {
                         switch (SelectedSortType)
                         {
@@ -370,7 +370,7 @@ namespace MyDay.ViewModels
 
                             if (stepToUpdate == null)
                             {
-                                await _stepRepo.InsertOrReplaceAsync(step);
+                                await _stepRepo.Insert(step);
                             }
                             else
                             {
@@ -422,7 +422,7 @@ namespace MyDay.ViewModels
 
                         if (updatedTodo != null && lDateTime < offlineTodo.UpdatedAt)
                         {
-                            _manager.CreateOrUpdate(offlineTodo).Subscribe();
+                            _manager.CreateOrUpdate(offlineTodo, false).Subscribe();
                             continue;
                         }
 
@@ -541,7 +541,7 @@ namespace MyDay.ViewModels
                     EditTodo.Steps?.Add(step);
                 }
 
-                await _dispatcher.DispatchAsync(() =>
+                await MainThread.InvokeOnMainThreadAsync(() =>
 				{
                     NewStepTitle = string.Empty;
                 });
@@ -549,7 +549,7 @@ namespace MyDay.ViewModels
                 if (AppState.IsLoggedIn && _connectivity.NetworkAccess == NetworkAccess.Internet)
                 {
                     await _manager
-                   .CreateOrUpdate(EditTodo)
+                   .CreateOrUpdate(EditTodo, false)
                    .CatchAlert();
                 }
             }
@@ -559,6 +559,7 @@ namespace MyDay.ViewModels
             }
         }
 
+        [RelayCommand]
         public async Task CompleteTodo(Todo todo)
         {
             todo.IsCompleted = true;
@@ -570,6 +571,7 @@ namespace MyDay.ViewModels
             await UpdateTodo();
         }
 
+        [RelayCommand]
         public async Task UncompleteTodo(Todo todo)
         {
             todo.IsCompleted = false;
@@ -597,7 +599,7 @@ namespace MyDay.ViewModels
 				if (AppState.IsLoggedIn && _connectivity.NetworkAccess == NetworkAccess.Internet)
 				{
 					await _manager
-				    .CreateOrUpdate(EditTodo);
+				    .CreateOrUpdate(EditTodo, false);
 				}
 			}
 			catch (Exception e)
@@ -606,6 +608,14 @@ namespace MyDay.ViewModels
 			}
 		}
 
+        [RelayCommand]
+        private async Task OpenTodo(Todo todo)
+        {
+            EditTodo = todo;
+            await Application.Current.MainPage.Navigation.PushAsync(new TodosDetailPage(this));
+        }
+
+        [RelayCommand]
         public async Task<int> DeleteTodoAsync(Todo todo)
         {
             try
@@ -656,7 +666,7 @@ namespace MyDay.ViewModels
                 }
 
                 Todos= [];
-                await Shell.Current.Navigation.PushAsync(new WelcomePage());
+                await Application.Current.MainPage.Navigation.PushAsync(new WelcomePage());
 			}
             catch (Exception e)
             {
@@ -692,7 +702,7 @@ namespace MyDay.ViewModels
                     .ObserveOn(RxApp.MainThreadScheduler)
                     .Finally(async () =>
                     {
-                        ViewModel.IsBusy = false;
+                        IsBusy = false;
 
                         await _dispatcher.DispatchAsync(async () =>
 						{

@@ -1,5 +1,4 @@
 using Api.DTO;
-using CommunityToolkit.Maui.Core.Platform;
 using Microsoft.Maui.Controls.Shapes;
 using MyDay.Services;
 using MyDay.ViewModels;
@@ -10,10 +9,16 @@ namespace MyDay.Views
     [QueryProperty(nameof(TodosDto), nameof(TodosDto))]
     public partial class TodosDetailPage : ContentPage
     {
-        [Obsolete]
-        public TodosDetailPage()
+        public Guid TodosId
         {
-            InitializeComponent();
+            get => ViewModel.EditTodo.TodoId;
+            set => ViewModel.EditTodo = ViewModel.Todos.FirstOrDefault(t => t.TodoId == value) ?? ViewModel.EditTodo;
+        }
+
+        public TodoDto TodosDto
+        {
+            get => ViewModel.EditTodo.ToDTO();
+            set => TodosId = value.Id;
         }
 
         /// <summary>
@@ -91,7 +96,7 @@ namespace MyDay.Views
                                 {
                                     CreateTapGesture(CompleteStep_Tapped)
                                 }
-                            }, Label.TextProperty, nameof(StepDto.Title)), 1)
+                            }, Label.TextProperty, nameof(Step.Title)), 1)
                         }
                     }
                 },
@@ -146,7 +151,7 @@ namespace MyDay.Views
 
         static T BindTo<T>(T view, BindableProperty property, string path) where T : BindableObject
         {
-            // This path is resolved against the view's BindingContext, which is each StepDto for
+            // This path is resolved against the view's BindingContext, which is each Step for
             // rows built from the template. OneWay means label edits never write back to it. Title
             // changes show only if the source raises PropertyChanged.
             view.SetBinding(property, new Binding(path, BindingMode.OneWay));

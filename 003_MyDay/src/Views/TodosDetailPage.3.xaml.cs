@@ -1,18 +1,9 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
 using Microsoft.Maui.Controls.Shapes;
-using MyDay.Api.DTO.TodoDto;
-using MyDay.Models.Popups;
-using MyDay.Models.Todo;
-using MyDay.Services.Callback;
-using MyDay.Services.Consts;
-using MyDay.Services.SqlLite;
 using MyDay.ViewModels;
-using Syncfusion.Maui.Core.CarouselView;
 using Microsoft.AppCenter.Analytics;
 using MyDay.Controls;
-using MyDay.Services.Requests;
 using Plugin.Maui.Audio;
 
 namespace MyDay.Views;
@@ -26,12 +17,11 @@ public partial class TodosDetailPage : ContentPage
 
     public static void SetSelectedIndex(int index) => SelectedIndex = index;
 
-    public TodosDetailPage()
+    public TodosDetailPage(TodosViewModel viewModel)
 	{
+        ViewModel = viewModel;
+        BindingContext = ViewModel;
 		InitializeComponent();
-        var vm = (TodosDetailViewModel)BindingContext;
-        vm.title = Props.TitleEn;
-        var bl = (TodosDetailModel)((Grid)MainBb.Content).BindingContext;
     }
 
     private Color GetPrimaryGreenColor()

@@ -1,6 +1,5 @@
 namespace MyDay.Views;
 
-[XamlFilePath("Views\\TodosPage.xaml")]
 public partial class TodosPage : ContentPage
 {
     #region nested types.

@@ -1,15 +1,5 @@
-using Android.App;
-using Android.Content;
-using Android.Content.PM;
-using Android.OS;
-using Android.Provider;
-using Android.Util;
-using AndroidX.Core.Content;
 using Api.DTO;
-using TORLERO.Core.Utilities;
 using Microsoft.Extensions.Options;
-using MyDay.Api.Interfaces;
-using MyDay.AppService;
 using System.Runtime.CompilerServices;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
@@ -17,23 +7,19 @@ using Microsoft.Maui.Controls.Xaml;
 using System;
 using System.Numerics;
 using System.Reactive;
-using Api.DTO.SubObjects;
+using System.Reactive.Linq;
 using ReactiveUI;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Input;
 using CommunityToolkit.Maui.Animations;
 using CommunityToolkit.Maui.Behaviors;
-using MyDay.Api.Extensions;
-using MyDay.Api.SubObjects;
 using MyDay.Controls;
-using MyDay.Core.Managers;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.Maui.Graphics;
-using MyDay.Api.Models;
 using Plugin.Maui.Audio;
-using MyDay.Repository.SQLite;
 using MyDay.Views;
 using Syncfusion.Maui.Core;
+using MyDay.Extensions;
 using iOSEntry = Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific.Entry;
 
 namespace MyDay.Views;
@@ -218,7 +204,7 @@ public partial class TodosPage : ContentPage
     {
         var inputLayout = new SfTextInputLayout
         {
-            ContainerBackground = (Brush)FindSignupResource("InputLayoutBGColor"),
+            ContainerBackground = new SolidColorBrush((Color)FindSignupResource("InputLayoutBGColor")),
             ContainerType = ContainerType.Filled,
             EnableHintAnimation = true,
             ErrorText = errorText,
@@ -256,6 +242,50 @@ public partial class TodosPage : ContentPage
         entry.SetBinding(Entry.TextProperty, new Binding(textPath, BindingMode.TwoWay));
         entry.TextChanged += textChanged;
         return entry;
+    }
+
+    private void CloseBottomSheetBtn_Clicked(object sender, EventArgs e)
+    {
+        this.HideBottomSheet();
+    }
+
+    private void BackBottomSheetBtn_Clicked(object sender, EventArgs e)
+    {
+        ViewModel.SignupVM.IsSignupFirstTabVisible = true;
+    }
+
+    private void ContinueBtn_Clicked(object sender, EventArgs e)
+    {
+        ValidateSignupEmail(sender, null);
+
+        if (ViewModel.SignupVM.IsEmailError == false)
+            ViewModel.SignupVM.IsSignupFirstTabVisible = false;
+    }
+
+    private void SignupBtn_Clicked(object sender, EventArgs e)
+    {
+        ValidateSignupName(sender, null);
+        ValidateSignupEmail(sender, null);
+        ValidateSignupPassword(sender, null);
+
+        if (!(ViewModel.SignupVM.IsNameError || ViewModel.SignupVM.IsEmailError || ViewModel.SignupVM.IsPasswordError))
+            ViewModel.SignupVM.HandleSignup().Finally(this.HideBottomSheet).Subscribe();
+    }
+
+    private void ValidateSignupName(object sender, TextChangedEventArgs e)
+    {
+        ViewModel.SignupVM.IsNameError = string.IsNullOrEmpty(ViewModel.SignupVM.Name);
+    }
+
+    private void ValidateSignupEmail(object sender, TextChangedEventArgs e)
+    {
+        ViewModel.SignupVM.IsEmailError = string.IsNullOrWhiteSpace(ViewModel.SignupVM.Email) || !ViewModel.SignupVM.Email.Contains('@') ||
+            !ViewModel.SignupVM.Email.Contains('.');
+    }
+
+    private void ValidateSignupPassword(object sender, TextChangedEventArgs e)
+    {
+        ViewModel.SignupVM.IsPasswordError = string.IsNullOrWhiteSpace(ViewModel.SignupVM.Password) || ViewModel.SignupVM.Password.Length < 6;
     }
 
     private object FindSignupResource(string key)

@@ -1,7 +1,0 @@
-using Microsoft.Maui.Controls;
-
-namespace MyDay.Views;
-
-public partial class TodosPage : ContentPage
-{
-}
