@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+#if ANDROID
 using Android.Graphics.Drawables;
+#endif
 using TORLERO.Core.Startup;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Handlers;
@@ -20,6 +22,7 @@ public partial class App : Application
 
         InitializeComponent();
 
+#if ANDROID
         EditorHandler.Mapper.AppendToMapping("CustomEditor", (handler, view) =>
         {
             if (view is CustomEditor)
@@ -30,6 +33,7 @@ public partial class App : Application
                 handler.PlatformView.Background = null;
             }
         });
+#endif
 
         MainPage = GetMainPage();
     }

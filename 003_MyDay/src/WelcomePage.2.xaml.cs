@@ -1,6 +1,4 @@
 using MyDay.Controls;
-using MyDay.Services.Implementation;
-using MyDay.Services.Interface;
 using MyDay.ViewModels;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
@@ -21,11 +19,11 @@ namespace MyDay;
 
 		private void InitializeComponent()
 		{
-			SignupBottomSheetTemplate = new DataTemplate(LoadSignupBottomSheet);
-			LoginBottomSheetTemplate = new DataTemplate(LoadLoginBottomSheet);
-			ForgotPasswordBottomSheetTemplate = new DataTemplate(LoadForgotPasswordBottomSheet);
-			CodeVerificationBottomSheetTemplate = new DataTemplate(LoadCodeVerificationBottomSheet);
-			NewPasswordBottomSheetTemplate = new DataTemplate(LoadNewPasswordBottomSheet);
+			SignupBottomSheetTemplate = new DataTemplate(new bx { root = this }.LoadDataTemplate);
+			LoginBottomSheetTemplate = new DataTemplate(new bz { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+			ForgotPasswordBottomSheetTemplate = CreatePasswordRecoveryTemplate();
+			CodeVerificationBottomSheetTemplate = new DataTemplate(LoadVerificationCodeTemplate);
+			NewPasswordBottomSheetTemplate = new DataTemplate(LoadNewPasswordTemplate);
 			ShortLogoImage = new Image();
 			IntroPagesCarousel = new CarouselView();
 			indicatorView = new IndicatorView();
@@ -123,7 +121,7 @@ namespace MyDay;
 			indicatorView.HorizontalOptions = LayoutOptions.Center;
 			indicatorView.SelectedIndicatorColor = (Color)GetStaticResource("PrimaryGreenColor");
 			indicatorView.VerticalOptions = LayoutOptions.Start;
-			indicatorView.IndicatorTemplate = new DataTemplate(LoadIndicatorItem);
+			indicatorView.IndicatorTemplate = CreateIndicatorTemplate();
 			introGrid.Children.Add(indicatorView);
 			mainGrid.Children.Add(introGrid);
 
@@ -214,6 +212,40 @@ namespace MyDay;
 			mainGrid.Children.Add(busyIndicator);
 
 			Content = new ScrollView { Content = mainGrid };
+		}
+
+		private object LoadIntroPageItem()
+		{
+			var introImage = new Image
+			{
+				HeightRequest = 220d,
+				HorizontalOptions = LayoutOptions.Center
+			};
+			introImage.SetBinding(Image.SourceProperty, new Binding("Image", BindingMode.OneWay));
+
+			var titleLabel = new Label
+			{
+				FontFamily = (string)GetStaticResource("HVBold"),
+				FontSize = 20d,
+				HorizontalTextAlignment = TextAlignment.Center
+			};
+			titleLabel.SetBinding(Label.TextProperty, new Binding("Title", BindingMode.OneWay));
+
+			var descriptionLabel = new Label
+			{
+				Margin = new Thickness(32d, 0d),
+				FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
+				HorizontalTextAlignment = TextAlignment.Center,
+				TextColor = Color.FromArgb("#9f9f9f")
+			};
+			descriptionLabel.SetBinding(Label.TextProperty, new Binding("Description", BindingMode.OneWay));
+
+			return new VerticalStackLayout
+			{
+				Spacing = 12d,
+				VerticalOptions = LayoutOptions.Center,
+				Children = { introImage, titleLabel, descriptionLabel }
+			};
 		}
 
 		private object GetStaticResource(string key)

@@ -13,6 +13,8 @@ public partial class WelcomePage : ContentPage
 {
 	private sealed partial class bx
 	{
+		internal WelcomePage root;
+
 		internal object LoadDataTemplate()
 		{
 			// First step: email address
@@ -46,7 +48,7 @@ public partial class WelcomePage : ContentPage
 			var emailInput = new SfTextInputLayout
 			{
 				Margin = new Thickness(0.0, 0.0, 0.0, 78.0),
-				ContainerBackground = (Brush)FindResource("InputLayoutBGColor"),
+				ContainerBackground = new SolidColorBrush((Color)FindResource("InputLayoutBGColor")),
 				ContainerType = ContainerType.Filled,
 				EnableHintAnimation = true,
 				ErrorText = "Enter a valid email address",
@@ -190,7 +192,7 @@ public partial class WelcomePage : ContentPage
 
 			var nameInput = new SfTextInputLayout
 			{
-				ContainerBackground = (Brush)FindResource("InputLayoutBGColor"),
+				ContainerBackground = new SolidColorBrush((Color)FindResource("InputLayoutBGColor")),
 				ContainerType = ContainerType.Filled,
 				EnableHintAnimation = true,
 				ErrorText = "Name is required",
@@ -238,7 +240,7 @@ public partial class WelcomePage : ContentPage
 
 			var passwordInput = new SfTextInputLayout
 			{
-				ContainerBackground = (Brush)FindResource("InputLayoutBGColor"),
+				ContainerBackground = new SolidColorBrush((Color)FindResource("InputLayoutBGColor")),
 				ContainerType = ContainerType.Filled,
 				EnableHintAnimation = true,
 				EnablePasswordVisibilityToggle = true,

@@ -10,6 +10,9 @@ namespace MyDay;
     {
     private sealed partial class bz
     {
+        internal WelcomePage root;
+        internal object[] parentValues;
+
         internal object LoadDataTemplate()
         {
             var sheetGrid = new Grid
@@ -71,7 +74,7 @@ namespace MyDay;
                 TextColor = Colors.White,
             };
             emailEntry.SetValue(iOSSpecific.Entry.CursorColorProperty, FindResource("SecondaryGreenColor"));
-            emailEntry.SetBinding(Entry.TextProperty, new Binding("LoginVM.Email", BindingMode.OneWay));
+            emailEntry.SetBinding(Entry.TextProperty, new Binding("LoginVM.Email", BindingMode.TwoWay));
             emailEntry.TextChanged += root.ValidateLoginEmail;
 
             var emailValidation = new global::CommunityToolkit.Maui.Behaviors.EmailValidationBehavior
@@ -84,7 +87,7 @@ namespace MyDay;
 
             var emailLayout = new global::Syncfusion.Maui.Core.SfTextInputLayout
             {
-                ContainerBackground = (Brush)FindResource("InputLayoutBGColor"),
+                ContainerBackground = new SolidColorBrush((Color)FindResource("InputLayoutBGColor")),
                 ContainerType = global::Syncfusion.Maui.Core.ContainerType.Filled,
                 EnableHintAnimation = true,
                 ErrorText = "Enter a valid email address",
@@ -110,7 +113,7 @@ namespace MyDay;
                 TextColor = Colors.White,
             };
             passwordEntry.SetValue(iOSSpecific.Entry.CursorColorProperty, FindResource("SecondaryGreenColor"));
-            passwordEntry.SetBinding(Entry.TextProperty, new Binding("LoginVM.Password", BindingMode.OneWay));
+            passwordEntry.SetBinding(Entry.TextProperty, new Binding("LoginVM.Password", BindingMode.TwoWay));
             passwordEntry.TextChanged += root.ValidateLoginPassword;
 
             var passwordValidation = new global::CommunityToolkit.Maui.Behaviors.TextValidationBehavior
@@ -124,7 +127,7 @@ namespace MyDay;
 
             var passwordLayout = new global::Syncfusion.Maui.Core.SfTextInputLayout
             {
-                ContainerBackground = (Brush)FindResource("InputLayoutBGColor"),
+                ContainerBackground = new SolidColorBrush((Color)FindResource("InputLayoutBGColor")),
                 ContainerType = global::Syncfusion.Maui.Core.ContainerType.Filled,
                 EnableHintAnimation = true,
                 EnablePasswordVisibilityToggle = true,
@@ -177,7 +180,7 @@ namespace MyDay;
         {
             foreach (var parent in parentValues)
             {
-                if (parent is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out var value))
+                if (parent is VisualElement provider && provider.Resources.TryGetValue(key, out var value))
                     return value;
             }
 

@@ -9,11 +9,6 @@ namespace MyDay;
 
 public partial class WelcomePage : ContentPage
 {
-    public WelcomePage()
-    {
-        InitializeComponent();
-    }
-
     private DataTemplate CreatePasswordRecoveryTemplate()
     {
         return new DataTemplate(() =>
@@ -71,7 +66,7 @@ public partial class WelcomePage : ContentPage
 
             var emailLayout = new Syncfusion.Maui.Core.SfTextInputLayout
             {
-                ContainerBackground = FindResource<Brush>("InputLayoutBGColor"),
+                ContainerBackground = FindResource<Color>("InputLayoutBGColor"),
                 ContainerType = Syncfusion.Maui.Core.ContainerType.Filled,
                 EnableHintAnimation = true,
                 ErrorText = "Enter a valid email address",

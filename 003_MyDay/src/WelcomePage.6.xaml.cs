@@ -71,7 +71,7 @@ public partial class WelcomePage : ContentPage
         content.Children.Add(otpValidationLayout);
 
         var otpValidation = new SfTextInputLayout();
-        otpValidation.ContainerBackground = (Brush)FindTemplateResource("InputLayoutBGColor");
+        otpValidation.ContainerBackground = new SolidColorBrush((Color)FindTemplateResource("InputLayoutBGColor"));
         otpValidation.ContainerType = ContainerType.Filled;
         otpValidation.FocusedStrokeThickness = 0d;
         otpValidation.SetBinding(SfTextInputLayout.HasErrorProperty, new Binding

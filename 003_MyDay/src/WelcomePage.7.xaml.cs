@@ -3,7 +3,6 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Graphics;
 using MyDay.Controls;
-using MyDay.Resources.Strings;
 using Syncfusion.Maui.Core;
 using System;
 using static Microsoft.Maui.ApplicationModel.Permissions;
@@ -14,11 +13,6 @@ namespace MyDay;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class WelcomePage : Microsoft.Maui.Controls.ContentPage
 {
-	public WelcomePage()
-	{
-		InitializeComponent();
-	}
-
 	private View LoadNewPasswordTemplate()
 	{
 		var sheet = new Grid
@@ -78,7 +72,7 @@ public partial class WelcomePage : Microsoft.Maui.Controls.ContentPage
 		inputs.Children.Add(CreatePasswordInput(
 			"Confirm Password",
 			"Passwords do not match",
-			"RecoveryVM.IsNewPasswordConfirmedError",
+			"RecoveryVM.IsNewConfirmPasswordError",
 			"RecoveryVM.NewPasswordConfirmed",
 			ValidateNewConfirmPassword));
 		body.Children.Add(inputs);
@@ -102,7 +96,7 @@ public partial class WelcomePage : Microsoft.Maui.Controls.ContentPage
 	{
 		var inputLayout = new SfTextInputLayout
 		{
-			ContainerBackground = (Brush)FindStaticResource("InputLayoutBGColor"),
+			ContainerBackground = new SolidColorBrush((Color)FindStaticResource("InputLayoutBGColor")),
 			ContainerType = ContainerType.Filled,
 			EnableHintAnimation = true,
 			EnablePasswordVisibilityToggle = true,

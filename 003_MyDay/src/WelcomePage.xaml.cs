@@ -3,11 +3,8 @@ using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Mvvm.ComponentModel;
 using TORLERO.Core.Startup;
-using Microsoft.Android.Resource.Designer;
-using MyDay.DTO;
 using MyDay.Extensions;
 using MyDay.Models;
-using MyDay.Services.Implementation;
 using MyDay.ViewModels;
 using MyDay.Views;
 using ReactiveUI;
@@ -188,7 +185,7 @@ public partial class WelcomePage : global::Microsoft.Maui.Controls.ContentPage
 	/// <param name="e">The event arguments.</param>
 	private async void LaterBtn_Tapped(object sender, TappedEventArgs e)
 	{
-		Application.Current.MainPage = new TodosPage();
+		Application.Current.MainPage = new NavigationPage(new TodosPage());
 	}
 
 	/// <summary>

@@ -1,7 +1,6 @@
 using TORLERO.Core.Extensions;
-using TORLERO.Core.Helpers;
 using MyDay.Models;
-using MyDay.Services.SQLiteDb;
+using static MyDay.Services.SQLiteDb;
 using SQLite;
 using System.Linq.Expressions;
 

@@ -1,7 +1,5 @@
 using TORLERO.Core.Contracts;
 using TORLERO.Core.Exceptions;
-using MyDay.Services.Models;
-using MyDay.Views.User;
 using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
@@ -108,5 +106,63 @@ public class InteractionHelper : IInteractionHelper
             return PromptConfirm(message, title, "Retry", "Cancel");
         else
             return ShowAlert(message, title, "Retry");
+    }
+
+    public void ShowOptionsPicker(Dictionary<string, Action> actions, string title, Action onCancel)
+    {
+        MainThread.BeginInvokeOnMainThread(async () =>
+        {
+            var choice = await Application.Current.MainPage.DisplayActionSheet(title, "Cancel", null, actions.Keys.ToArray());
+
+            if (choice != null && actions.TryGetValue(choice, out var action))
+                action();
+            else
+                onCancel?.Invoke();
+        });
+    }
+
+    public void MakePhoneCall(string number)
+    {
+        PhoneDialer.Default.Open(number);
+    }
+
+    public IObservable<string> PickPhoto(int? desiredWidth = 1800, int? desiredHeight = 1800)
+    {
+        return Observable.FromAsync(() => MainThread.InvokeOnMainThreadAsync(() => MediaPicker.Default.PickPhotoAsync(new MediaPickerOptions
+            {
+                MaximumWidth = desiredWidth,
+                MaximumHeight = desiredHeight
+            })))
+            .Where(file => file != null)
+            .Select(file => file.FullPath);
+    }
+
+    public IObservable<string> PickVideo()
+    {
+        return Observable.FromAsync(() => MainThread.InvokeOnMainThreadAsync(() => MediaPicker.Default.PickVideoAsync()))
+            .Where(file => file != null)
+            .Select(file => file.FullPath);
+    }
+
+    public IObservable<Unit> ShowPhoto(string localPath, string? url = null)
+    {
+        return OpenMedia(localPath, url);
+    }
+
+    public IObservable<Unit> ShowVideo(string local, string? url = null)
+    {
+        return OpenMedia(local, url);
+    }
+
+    // Opens the local file in the system viewer, or the web address when the file is not on the device.
+    IObservable<Unit> OpenMedia(string localPath, string? url)
+    {
+        return Observable.FromAsync(async () =>
+        {
+            if (!string.IsNullOrEmpty(localPath) && File.Exists(localPath))
+                await Launcher.Default.OpenAsync(new OpenFileRequest { File = new ReadOnlyFile(localPath) });
+            else if (!string.IsNullOrEmpty(url))
+                await Launcher.Default.OpenAsync(url);
+        });
     }
 }

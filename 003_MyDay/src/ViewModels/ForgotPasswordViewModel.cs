@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
-using Api.DTO.Common;
 using Api.DTO.Requests;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -14,7 +13,6 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Networking;
 using MyDay.Data;
-using MyDay.Exceptions;
 using MyDay.Helpers;
 using MyDay.ViewModels.Base;
 
@@ -75,7 +73,7 @@ namespace MyDay.ViewModels
             {
                 // The response body is discarded; subscribers only learn that the call succeeded.
                 var passwordReset = RestClient
-                    .Post<string>("auth/password/reset/request", new PasswordResetRequest
+                    .Post<string>("auth/password/reset/request", new PasswordResetDto
                     {
                         Email = Email
                     })
@@ -110,7 +108,7 @@ namespace MyDay.ViewModels
             if (_connectivity.NetworkAccess == NetworkAccess.Internet)
             {
                 var submitPasswordReset = RestClient
-                    .Post<string>("auth/password/reset/confirm", new ConfirmPasswordResetRequest
+                    .Post<string>("auth/password/reset/confirm", new ConfirmPasswordResetDto
                     {
                         Email = Email,
                         Code = Code,

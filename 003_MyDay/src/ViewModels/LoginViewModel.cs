@@ -15,7 +15,6 @@ using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
 using MyDay.Data;
-using MyDay.Exceptions;
 using MyDay.Helpers;
 using MyDay.ViewModels.Base;
 

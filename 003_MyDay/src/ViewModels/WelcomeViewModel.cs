@@ -1,10 +1,8 @@
 using System.Collections.ObjectModel;
-using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using TORLERO.Core.Startup;
 using MyDay.Models;
-using MyDay.Services.Models;
 using MyDay.ViewModels.Base;
 
 namespace MyDay.ViewModels;

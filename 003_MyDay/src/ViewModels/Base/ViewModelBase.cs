@@ -5,7 +5,6 @@ using Microsoft.Maui.Dispatching;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using MyDay.Services.Contracts;
-using MyDay.Services.Models;
 using System.Reactive;
 using System.Reactive.Linq;
 using Newtonsoft.Json;

@@ -1,5 +1,0 @@
-namespace MyDay;
-
-public partial class TasksPage : ContentPage
-{
-}

@@ -1,0 +1,40 @@
+using MyDay.Host;
+using MyDay.Tests.Api;
+using TORLERO.Core.Contracts;
+using TORLERO.Core.Startup;
+
+namespace MyDay.Tests.App;
+
+/// <summary>Job 1: the app started through the host stand-in shows WelcomePage logged out, TodosPage logged in.</summary>
+[Collection(nameof(StandIn))]
+public class AppStartTests(StandIn api)
+{
+    private readonly string _appData = Directory.CreateTempSubdirectory("myday-").FullName;
+
+    private MyDayHost Start()
+    {
+        Environment.SetEnvironmentVariable("MYDAY_Api__BaseUrl", api.BaseUrl);
+        return MyDayHost.Start(_appData);
+    }
+
+    [Fact]
+    public async Task A_fresh_install_shows_the_welcome_page()
+    {
+        using var host = Start();
+
+        var page = Assert.IsType<WelcomePage>(host.ShownPage);
+        var texts = await host.RunAsync(() => MyDayHost.Texts(page));
+        Assert.Equal(["Welcome to My Day", "Continue with Email", "Sign In"], texts.Take(3));
+    }
+
+    [Fact]
+    public async Task A_stored_sign_in_shows_the_todos_page_on_the_next_start()
+    {
+        using (var host = Start())
+            await host.RunAsync(() => CoreApp.Instance.GetService<IAppState>().IsLoggedIn = true);
+
+        using var restarted = Start();
+
+        Assert.IsType<MyDay.Views.TodosPage>(restarted.ShownPage);
+    }
+}
