@@ -158,6 +158,12 @@ namespace MyDay;
 			signInLabel.GestureRecognizers.Add(signInTap);
 			actionsStack.Children.Add(signInLabel);
 
+			var laterLabel = new Label { HorizontalTextAlignment = TextAlignment.Center, Text = "Later" };
+			var laterTap = new TapGestureRecognizer();
+			laterTap.Tapped += LaterBtn_Tapped;
+			laterLabel.GestureRecognizers.Add(laterTap);
+			actionsStack.Children.Add(laterLabel);
+
 			var legalStack = new VerticalStackLayout { Spacing = 4d };
 			var legalLabelStyle = new Style(typeof(Label));
 			legalLabelStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = Device.GetNamedSize(NamedSize.Caption, typeof(Label)) });

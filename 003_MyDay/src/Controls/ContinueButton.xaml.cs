@@ -69,8 +69,8 @@ public partial class ContinueButton : ContentView
 
     public ContinueButton()
     {
-        BindingContext = this;
         InitializeComponent();
+        Content.BindingContext = this;
     }
 
     void Btn_Clicked(object sender, System.EventArgs e)
