@@ -1,4 +1,6 @@
+using System.Reactive.Concurrency;
 using CommunityToolkit.Maui;
+using ReactiveUI;
 using Syncfusion.Maui.Core.Hosting;
 
 namespace MyDay;
@@ -10,6 +12,9 @@ public static class MauiProgram
 {
     public static MauiApp CreateMauiApp()
     {
+        // ReactiveUI's MAUI part is not served: its main-thread scheduler (ObserveOn before UI work) is set here, on the main thread.
+        RxApp.MainThreadScheduler = new SynchronizationContextScheduler(SynchronizationContext.Current!);
+
         var builder = MauiApp.CreateBuilder();
         builder
             .UseMauiApp<App>()
