@@ -1,6 +1,9 @@
 using System.Reactive.Linq;
 using Api.DTO;
+using MyDay.Tests.App;
 using TORLERO.Core.Exceptions;
+using TORLERO.Core.Models;
+using static MyDay.Tests.Api.AppClient;
 
 namespace MyDay.Tests.Api;
 
@@ -17,42 +20,41 @@ public class TodoTests(StandIn standIn)
     [Fact]
     public async Task TodosAreCreatedReadUpdatedAndDeletedWithSubtodos()
     {
-        var app = new TestApp(standIn);
-        await app.SignUp(TestApp.NewEmail());
+        using var host = standIn.StartApp();
+        await SignUp(AppDriver.NewEmail());
         var todo = NewTodo("Buy milk");
 
-        var created = await app.Rest.Post<TodoDto>("todos", todo);
+        var created = await Rest.Post<TodoDto>("todos", todo);
         todo.Title = "Buy oat milk";
         todo.Subtodos = [todo.Subtodos!.First() with { IsCompleted = true }];
-        await app.Rest.Put<TodoDto>($"todos/{todo.Id}", todo);
-        var read = await app.Rest.Get<TodoDto>($"todos/{todo.Id}");
-        var all = await app.Rest.Get<List<TodoDto>>("todos");
-        await app.Rest.Delete<string>($"todos/{todo.Id}");
+        await Rest.Put<TodoDto>($"todos/{todo.Id}", todo);
+        var read = await Rest.Get<TodoDto>($"todos/{todo.Id}");
+        var all = await Rest.Get<List<TodoDto>>("todos");
+        await Rest.Delete<string>($"todos/{todo.Id}");
 
         Assert.Equal(todo.Id, created.Id);
         Assert.Equal(["step 1", "step 2"], created.Subtodos!.Select(s => s.Title));
         Assert.Equal("Buy oat milk", read.Title);
         Assert.True(Assert.Single(read.Subtodos!).IsCompleted);
         Assert.Equal(todo.Id, Assert.Single(all).Id);
-        Assert.Empty(await app.Rest.Get<List<TodoDto>>("todos"));
-        await Assert.ThrowsAsync<NotFoundException>(async () => await app.Rest.Get<TodoDto>($"todos/{todo.Id}"));
+        Assert.Empty(await Rest.Get<List<TodoDto>>("todos"));
+        await Assert.ThrowsAsync<NotFoundException>(async () => await Rest.Get<TodoDto>($"todos/{todo.Id}"));
     }
 
     [Fact]
     public async Task OneUserCannotReadOrChangeAnothersTodos()
     {
-        var owner = new TestApp(standIn);
-        await owner.SignUp(TestApp.NewEmail());
-        var todo = await owner.Rest.Post<TodoDto>("todos", NewTodo("Private"));
-        var other = new TestApp(standIn);
-        await other.SignUp(TestApp.NewEmail());
+        using var host = standIn.StartApp();
+        var owner = await SignUp(AppDriver.NewEmail());
+        var todo = await Rest.Post<TodoDto>("todos", NewTodo("Private"));
+        await SignUp(AppDriver.NewEmail());
 
-        Assert.Empty(await other.Rest.Get<List<TodoDto>>("todos"));
-        await Assert.ThrowsAsync<NotFoundException>(async () => await other.Rest.Get<TodoDto>($"todos/{todo.Id}"));
-        await Assert.ThrowsAsync<NotFoundException>(async () => await other.Rest.Put<TodoDto>($"todos/{todo.Id}", NewTodo("Taken")));
-        await Assert.ThrowsAsync<NotFoundException>(async () => await other.Rest.Delete<string>($"todos/{todo.Id}"));
-        Assert.Empty(await other.Rest.Post<TodoDto>("todos", todo).ToList());
-        Assert.Equal(["alert: This to-do id belongs to another user"], other.Interaction.Shown);
-        Assert.Equal("Private", (await owner.Rest.Get<TodoDto>($"todos/{todo.Id}")).Title);
+        Assert.Empty(await Rest.Get<List<TodoDto>>("todos"));
+        await Assert.ThrowsAsync<NotFoundException>(async () => await Rest.Get<TodoDto>($"todos/{todo.Id}"));
+        await Assert.ThrowsAsync<NotFoundException>(async () => await Rest.Put<TodoDto>($"todos/{todo.Id}", NewTodo("Taken")));
+        await Assert.ThrowsAsync<NotFoundException>(async () => await Rest.Delete<string>($"todos/{todo.Id}"));
+        Assert.Equal("This to-do id belongs to another user", await host.Refused(Rest.Post<TodoDto>("todos", todo)));
+        await Session.SetSession(new SessionData(owner));
+        Assert.Equal("Private", (await Rest.Get<TodoDto>($"todos/{todo.Id}")).Title);
     }
 }
