@@ -3,8 +3,9 @@
 // and fires the window's lifecycle; what MAUI's own views then do is left to MAUI.
 //
 // One app runs in a process at a time: Start waits until the previous host is disposed. Between starts the host
-// replaces the Essentials implementations (Preferences of the new app-data folder, Connectivity online again, ...)
-// and each App rebuilds CoreApp.Instance. What outlives a start is the app's own static state: SQLiteDb.LocalDb keeps
+// replaces the Essentials implementations (Preferences of the new app-data folder, Connectivity online again, ...),
+// drops the previous app's MessagingCenter subscribers (on a phone they end with its process) and each App rebuilds
+// CoreApp.Instance. What outlives a start is the app's own static state: SQLiteDb.LocalDb keeps
 // its first connection, i.e. the database in the first start's app-data folder, for the whole process; a test that
 // needs the local data of a fresh install calls SQLiteDb.LocalDb.ResetOfflineCacheData() before its steps.
 using System.Reflection;
@@ -98,6 +99,9 @@ public sealed class MyDayHost : IDisposable
         SetInternal(typeof(DeviceInfo), "SetCurrent", new HostDeviceInfo());
         SetInternal(typeof(AppInfo), "SetCurrent", new HostAppInfo());
         SetInternal(typeof(Microsoft.Maui.ApplicationModel.Browser), "SetDefault", Browser);
+        var subscriptions = (System.Collections.IList)typeof(MessagingCenter).GetField("subscriptions", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(MessagingCenter.Instance)!;
+        lock (subscriptions)
+            subscriptions.Clear();
 #pragma warning disable CS0612 // obsolete in MAUI, still what its named font sizes ask for
         DependencyService.RegisterSingleton<Microsoft.Maui.Controls.Internals.IFontNamedSizeService>(new HostFontNamedSizeService());
 #pragma warning restore CS0612

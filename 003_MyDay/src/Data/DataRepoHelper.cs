@@ -18,7 +18,7 @@ namespace MyDay.Data
             services.AddSingleton<ITodoData, TodoData>();
             services.AddScoped<TodoManager>();
             services.AddTransient<IntroViewModel>();
-            services.AddTransient<TodosViewModel>();
+            services.AddSingleton<TodosViewModel>();
             services.AddTransient<TasksViewModel>();
             services.AddTransient<SignupViewModel>();
             services.AddTransient<WelcomeViewModel>();

@@ -56,7 +56,7 @@ public class InteractionHelper : IInteractionHelper
             await MainThread.InvokeOnMainThreadAsync(() =>
             {
                 SafeAlert("Login Required");
-                Application.Current.MainPage = new WelcomePage();
+                Application.Current.MainPage = new NavigationPage(new WelcomePage());
             });
 
             obs.OnCompleted();

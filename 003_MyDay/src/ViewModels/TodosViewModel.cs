@@ -21,6 +21,8 @@ namespace MyDay.ViewModels
         private readonly IRepository<Todo> _todoRepo;
         private readonly IRepository<Step> _stepRepo;
         private readonly TodoManager _manager;
+        // Sign-in and the page's appearing each ask for a sync: one at a time, or both insert the same online todos.
+        private readonly SemaphoreSlim _syncLock = new(1, 1);
         #endregion
         #region "Properties"
         [ObservableProperty]
@@ -265,6 +267,7 @@ namespace MyDay.ViewModels
 
         public async Task SyncAndCache(bool isBackgroundWork = false)
         {
+            await _syncLock.WaitAsync();
             try
             {
                 if(isBackgroundWork)
@@ -457,6 +460,7 @@ namespace MyDay.ViewModels
                 GetGreetingText();
 
                 _ = await LoadOfflineTasks();
+                _syncLock.Release();
             }
         }
 
@@ -541,7 +545,7 @@ namespace MyDay.ViewModels
                     EditTodo.Steps?.Add(step);
                 }
 
-                await MainThread.InvokeOnMainThreadAsync(() =>
+                await _dispatcher.DispatchAsync(() =>
 				{
                     NewStepTitle = string.Empty;
                 });
@@ -702,7 +706,7 @@ namespace MyDay.ViewModels
                     .ObserveOn(RxApp.MainThreadScheduler)
                     .Finally(async () =>
                     {
-                        IsBusy = false;
+                        ViewModel.IsBusy = false;
 
                         await _dispatcher.DispatchAsync(async () =>
 						{

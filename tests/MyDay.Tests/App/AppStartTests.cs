@@ -1,7 +1,5 @@
 using MyDay.Host;
 using MyDay.Tests.Api;
-using TORLERO.Core.Contracts;
-using TORLERO.Core.Startup;
 
 namespace MyDay.Tests.App;
 
@@ -30,10 +28,16 @@ public class AppStartTests(StandIn api)
     [Fact]
     public async Task A_stored_sign_in_shows_the_todos_page_on_the_next_start()
     {
+        var mark = api.Mark();
         using (var host = Start())
-            await host.RunAsync(() => CoreApp.Instance.GetService<IAppState>().IsLoggedIn = true);
+        {
+            await host.SignUp("Ann Lee", AppDriver.NewEmail(), "Secret1!");
+            await host.WaitUntilAsync(() => api.LinesSince(mark).Count(l => l.StartsWith("GET todos")) == 2);
+        }
 
+        mark = api.Mark();
         using var restarted = Start();
+        api.WaitFor("GET todos", mark);
 
         Assert.IsType<MyDay.Views.TodosPage>(restarted.ShownPage);
     }
