@@ -1,5 +1,6 @@
 using MyDay.Host;
 using MyDay.Tests.Api;
+using MyDay.Tests.Todos;
 
 namespace MyDay.Tests.App;
 
@@ -7,18 +8,10 @@ namespace MyDay.Tests.App;
 [Collection(nameof(StandIn))]
 public class AppStartTests(StandIn api)
 {
-    private readonly string _appData = Directory.CreateTempSubdirectory("myday-").FullName;
-
-    private MyDayHost Start()
-    {
-        Environment.SetEnvironmentVariable("MYDAY_Api__BaseUrl", api.BaseUrl);
-        return MyDayHost.Start(_appData);
-    }
-
     [Fact]
     public async Task A_fresh_install_shows_the_welcome_page()
     {
-        using var host = Start();
+        using var host = api.StartApp();
 
         var page = Assert.IsType<WelcomePage>(host.ShownPage);
         var texts = await host.RunAsync(() => MyDayHost.Texts(page));
@@ -28,17 +21,12 @@ public class AppStartTests(StandIn api)
     [Fact]
     public async Task A_stored_sign_in_shows_the_todos_page_on_the_next_start()
     {
-        var mark = api.Mark();
-        using (var host = Start())
-        {
-            await host.SignUp("Ann Lee", AppDriver.NewEmail(), "Secret1!");
-            await host.WaitUntilAsync(() => api.LinesSince(mark).Count(l => l.StartsWith("GET todos")) == 2);
-        }
+        var (host, _) = await api.StartSignedUp();
+        host.Dispose();
 
-        mark = api.Mark();
-        using var restarted = Start();
-        api.WaitFor("GET todos", mark);
+        using var restarted = api.StartApp(host.AppDataFolder);
 
         Assert.IsType<MyDay.Views.TodosPage>(restarted.ShownPage);
+        await restarted.SyncCloud();
     }
 }
