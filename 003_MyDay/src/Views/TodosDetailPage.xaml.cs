@@ -39,7 +39,9 @@ public partial class TodosDetailPage : ContentPage
 
     private void UncompleteStep_Tapped(object sender, TappedEventArgs e) => CheckStep_Tapped(sender, e);
 
-    private async void DeleteStep_Tapped(object sender, TappedEventArgs e)
+    private void DeleteStep_Tapped(object sender, TappedEventArgs e) => Delete_OnPressed(sender, e);
+
+    private async void Delete_OnPressed(object sender, EventArgs e)
     {
         if ((sender as Border)?.BindingContext is Step step)
         {

@@ -2,8 +2,6 @@ namespace MyDay.Views
 {
     public partial class TodosPage : ContentPage
     {
-        private readonly IRepository<Step> _stepsRepo = CoreApp.Instance.GetService<IRepository<Step>>();
-
         public TodosViewModel ViewModel { get; private set; }
 
         public TodosPage()
