@@ -33,13 +33,13 @@ public sealed class MyDayHost : IDisposable
 
     public string AppDataFolder { get; }
 
-    public HostConnectivity Connectivity { get; }
+    HostConnectivity Connectivity { get; }
 
     public HostBrowser Browser { get; }
 
     public HostDispatcher Dispatcher => MainThreadDispatcher;
 
-    public MauiApp MauiApp { get; private set; } = null!;
+    MauiApp MauiApp { get; set; } = null!;
 
     // The alerts the app asked to show, in order; each stays open until answered.
     public IReadOnlyList<HostAlert> Alerts

@@ -8,18 +8,16 @@ namespace MyDay.Controls;
 /// </summary>
 public class CalendarView : ContentView
 {
-    public IReadOnlyList<CalendarModel> Days { get; }
-
     public CalendarView()
     {
         var today = DateTime.Today;
         var firstDay = today.AddDays(-((7 + (today.DayOfWeek - CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek)) % 7));
-        Days = Enumerable.Range(0, 7)
+        var days = Enumerable.Range(0, 7)
             .Select(i => new CalendarModel { Date = firstDay.AddDays(i), IsCurrentDate = firstDay.AddDays(i) == today })
             .ToList();
 
         var strip = new Grid { ColumnSpacing = 8 };
-        foreach (var day in Days)
+        foreach (var day in days)
         {
             var dayName = new Label { FontSize = 12, HorizontalOptions = LayoutOptions.Center, TextColor = Color.FromArgb("#929292") };
             dayName.SetBinding(Label.TextProperty, new Binding(nameof(CalendarModel.Date), stringFormat: "{0:ddd}"));

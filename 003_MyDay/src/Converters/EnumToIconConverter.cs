@@ -5,12 +5,12 @@ using System.Globalization;
 
 namespace MyDay.Converters;
 /// <summary>
-/// An ActionButtonIcon to its image file ("forward.png"); None gives no image.
+/// An ActionButtonIcon or ActionButtonImage to its image file ("forward.png"); None gives no image.
 /// </summary>
 public class EnumToIconConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture) =>
-        value is ActionButtonIcon icon && icon != ActionButtonIcon.None ? ImageSource.FromFile($"{icon.ToString().ToLowerInvariant()}.png") : null;
+        value is ActionButtonIcon or ActionButtonImage && value.ToString() != "None" ? ImageSource.FromFile($"{value.ToString()!.ToLowerInvariant()}.png") : null;
     // Bound one way only: nothing is written back.
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => Binding.DoNothing;
 }

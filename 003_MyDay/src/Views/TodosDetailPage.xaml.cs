@@ -58,5 +58,5 @@ public partial class TodosDetailPage : ContentPage
         }
     }
 
-    private void RemoveStepBtn_Tapped(object sender, TappedEventArgs e) => DeleteStep_Tapped(sender, e);
+    private void RemoveStepBtn_Tapped(object sender, TappedEventArgs e) => Delete_OnPressed(sender, e);
 }

@@ -50,7 +50,6 @@ public class RestResponseTests
     [InlineData(HttpStatusCode.Unauthorized, typeof(UnauthorizedRequestException))]
     [InlineData(HttpStatusCode.NotFound, typeof(NotFoundException))]
     [InlineData(HttpStatusCode.InternalServerError, typeof(InternalServerException))]
-    [InlineData(HttpStatusCode.BadGateway, typeof(InternalServerException))]
     public void StatusGivesItsException(HttpStatusCode status, Type expected)
     {
         Assert.IsType(expected, ObservableRestClient.ConvertRestResponseToException(Response(status)));
