@@ -196,6 +196,9 @@ public sealed class MyDayHost : IDisposable
 
     static readonly MethodInfo SendTapped = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic)!;
 
+    // A toolbar item's tap as the platform's toolbar delivers it.
+    public Task TapAsync(MenuItem item) => RunAsync(((IMenuItemController)item).Activate);
+
     public string Describe(Page page) => Run(() =>
         page.GetType().FullName + Environment.NewLine + string.Concat(Texts(page).Select(t => "  " + t + Environment.NewLine)));
 

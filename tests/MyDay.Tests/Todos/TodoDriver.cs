@@ -100,6 +100,9 @@ public static class TodoDriver
     static List<View> RowsOf(Page page) => ((ITemplatedItemsView<Cell>)page.FindByName<ListView>("ToDoList")).TemplatedItems
         .Cast<ViewCell>().Select(c => c.View).ToList();
 
+    /// <summary>The texts of the list's header, shown above its rows.</summary>
+    public static IReadOnlyList<string> HeaderOf(Page page) => MyDayHost.Texts((View)page.FindByName<ListView>("ToDoList").Header);
+
     /// <summary>The titles in the list, for a condition checked on the main thread.</summary>
     public static List<string> TitlesOf(Page page) => page is TodosPage ? RowsOf(page).Select(r => ((Todo)r.BindingContext).Title!).ToList() : [];
 
@@ -124,6 +127,10 @@ public static class TodoDriver
         await host.TapAsync(tapped);
         await host.WaitUntilAsync(() => !command.IsRunning);
     }
+
+    /// <summary>Taps the shown page's toolbar item with the text.</summary>
+    public static async Task TapToolbarItem(this MyDayHost host, string text) =>
+        await host.TapAsync(await host.RunAsync(() => host.ShownPage.ToolbarItems.Single(i => i.Text == text)));
 
     /// <summary>Waits until a page of the type is shown and the navigation to it has ended.</summary>
     public static Task Shown<T>(this MyDayHost host) where T : Page =>

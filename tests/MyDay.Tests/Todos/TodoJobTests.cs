@@ -78,16 +78,16 @@ public class TodoJobTests(StandIn api)
         await host.AddTodo("Call Bob");
         var vm = await host.Vm();
         var user = await ApiUser.SignIn(api, email, Password);
-        Assert.Equal(2, vm.TodosCount);
+        await host.WaitUntilAsync(() => HeaderOf(host.ShownPage).SequenceEqual(["2 open"]));
 
         await host.TapInRow("Buy milk", "Mark as done ✔️");
-        Assert.Equal(1, vm.TodosCount);
+        await host.WaitUntilAsync(() => HeaderOf(host.ShownPage).SequenceEqual(["1 open"]));
         Assert.True((await LocalTodos()).Single(t => t.Title == "Buy milk").IsCompleted);
         Assert.True((await user.Todo("Buy milk")).IsCompleted);
         await host.RunAsync(() => vm.PlayDing());
 
         await host.TapInRow("Buy milk", "Mark as done ✔️");
-        Assert.Equal(2, vm.TodosCount);
+        await host.WaitUntilAsync(() => HeaderOf(host.ShownPage).SequenceEqual(["2 open"]));
         Assert.False((await LocalTodos()).Single(t => t.Title == "Buy milk").IsCompleted);
         Assert.False((await user.Todo("Buy milk")).IsCompleted);
     }
@@ -163,14 +163,16 @@ public class TodoJobTests(StandIn api)
     {
         var (host, _) = await api.StartSignedUp("Ann Lee");
         using var __ = host;
-        var vm = await host.Vm();
         Preferences.Remove("appLatestLaunchDate_key");
 
-        await host.RunAsync(vm.GetGreetingText);
-        Assert.Equal("Hi, Ann", vm.GreetingText);
+        await host.SyncCloud();
+        await host.Find<Label>(l => l.Text == "Hi, Ann");
 
-        await host.RunAsync(vm.GetGreetingText);
-        Assert.StartsWith(vm.DayTimeIcon is "night.png" ? "Sleep" : "Good", vm.GreetingText);
+        await host.SyncCloud();
+        var greeting = await host.Find<Label>(l => l.Text is "Good Morning" or "Good Afternoon" or "Good Evening" or "Sleep Well");
+        var icon = await host.Find<Image>();
+        Assert.Equal(greeting.Text switch { "Good Morning" => "morning.png", "Good Afternoon" => "noon.png", "Good Evening" => "evening.png", _ => "night.png" },
+            ((FileImageSource)icon.Source).File);
     }
 
     [Fact]
@@ -180,10 +182,9 @@ public class TodoJobTests(StandIn api)
         using var _ = host;
         await host.AddTodo("Buy milk");
         await host.AddTodo("Call Bob");
-        var vm = await host.Vm();
         var mark = api.Mark();
 
-        await host.RunAsync(() => vm.LogoutCommand.ExecuteAsync(null));
+        await host.TapToolbarItem("Log out");
 
         await host.Shown<WelcomePage>();
         api.WaitFor("POST auth/logout -> 200", mark);
@@ -205,10 +206,9 @@ public class TodoJobTests(StandIn api)
     {
         var (host, email) = await api.StartSignedUp();
         using var _ = host;
-        var vm = await host.Vm();
         var mark = api.Mark();
 
-        await host.RunAsync(() => vm.DeleteAccountCommand.Execute(null));
+        await host.TapToolbarItem("Delete account");
 
         await host.Shown<WelcomePage>();
         api.WaitFor("POST users/me/delete -> 200", mark);
