@@ -30,7 +30,7 @@ public class AuthSignature
         }
         queryPath = queryPath.Trim('/', ' ');
         var all = CombineAll(queryPath, queryParams, requestBody, requestNonce, clientId);
-        var alg = new HMACSHA256(Encoding.UTF8.GetBytes(clientSecret));
+        using var alg = new HMACSHA256(Encoding.UTF8.GetBytes(clientSecret));
         var hash = alg.ComputeHash(Encoding.UTF8.GetBytes(all));
         return Convert.ToBase64String(hash);
     }

@@ -50,7 +50,7 @@ public static class ObservableCatchErrorExtensions
             {
                 next?.Invoke();
                 return interactionHelper.ShowShouldRetry(interactionHelper.GetRetryMessage(ex), cancelable, 
-                    interactionHelper.GetRetryTitle(ex)).SelectMany(_=>This.CatchRetry<T, TExp>(interactionHelper, condition, cancelable)); 
+                    interactionHelper.GetRetryTitle(ex)).SelectMany(_=>This.CatchRetry<T, TExp>(interactionHelper, condition, cancelable, next)); 
             }
 
             

@@ -14,7 +14,7 @@ namespace TORLERO.Core.Providers
 
         public long Length => 0;
 
-        public string PhysicalPath => fileName;
+        public string PhysicalPath => null;
 
         public string Name => fileName;
 

@@ -11,7 +11,7 @@ namespace TORLERO.Core.Providers
         private readonly string assemblyNamespace = assemblyNamespace;
 
         public IDirectoryContents GetDirectoryContents(string subpath) => 
-            new PhysicalDirectoryContents(subpath);
+            NotFoundDirectoryContents.Singleton;
 
         public IFileInfo GetFileInfo(string subpath)
         {

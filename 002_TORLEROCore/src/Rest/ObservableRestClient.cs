@@ -153,15 +153,15 @@ namespace TORLERO.Core.Rest
                 .SelectMany(_ => HandledExecute<T>(method, apiPath, 0, parameters))
                 .Catch<T, SignatureInvalidException>(_ =>
                 {
-                    return LoadClientCredentials().SelectMany(_ => ExecuteAsync<T>(method, apiPath, parameters));
+                    return LoadClientCredentials().SelectMany(_ => HandledExecute<T>(method, apiPath, 0, parameters));
                 });
         }
 
         private IObservable<T> HandledExecute<T>(HttpMethod method, string apiPath, int retryAttempt, params object[] parameters)
         {
             return _Execute<T>(method, apiPath, parameters).Catch<T, UnauthorizedRequestException>(ex => {
-                // retry 3 times
-                if (retryAttempt < 3)
+                // retry 3 times; a refused refresh is not itself refreshed
+                if (retryAttempt < 3 && apiPath != RefreshTokenEndpoint)
                 {
                     return ReloadAccessToken().SelectMany(_ =>
                     {

@@ -17,7 +17,7 @@ namespace TORLERO.Core.Startup
 
         public virtual IConfiguration BuildConfiguration(string buildEnvironment)
         {
-            Stream stream = GetType().GetTypeInfo().Assembly.GetManifestResourceStream("MyDay.appsettings.json");
+            using Stream stream = GetType().GetTypeInfo().Assembly.GetManifestResourceStream("MyDay.appsettings.json");
             IConfigurationBuilder builder = new ConfigurationBuilder()
                     .AddJsonStream(stream);
 
