@@ -92,8 +92,8 @@ public partial class WelcomePage : ContentPage
         var numericValidationBehavior = new NumericValidationBehavior();
         numericValidationBehavior.Flags = ValidationFlags.ValidateOnValueChanged;
         numericValidationBehavior.InvalidStyle = (Style)FindTemplateResource("InvalidInputEntryStyle");
-        numericValidationBehavior.MaximumValue = 5d;
-        numericValidationBehavior.MinimumValue = 5d;
+        numericValidationBehavior.MaximumValue = 99999d;
+        numericValidationBehavior.MinimumValue = 0d;
         numericValidationBehavior.ValidStyle = (Style)FindTemplateResource("ValidInputEntryStyle");
         numericValidationBehavior.SetBinding(ValidationBehavior.ValueProperty, new Binding
         {

@@ -13,7 +13,7 @@ public partial class WelcomePage : ContentPage
  return new DataTemplate(() => new Border
  {
  HorizontalOptions = LayoutOptions.Center,
- Stroke = FindResource("PrimaryGreenColor") as Brush,
+ Stroke = new SolidColorBrush(FindResource("PrimaryGreenColor") as Color),
  Style = FindResource("IndicatorShapeStyle") as Style,
  StrokeShape = new RoundRectangle { CornerRadius = new CornerRadius(25) }
  });
@@ -21,7 +21,7 @@ public partial class WelcomePage : ContentPage
 
  /// <summary>
  /// Page resources win over application ones; a missing key, or no current application, returns
- /// null, leaving Stroke or Style unset.
+ /// null, leaving Style unset and Stroke without a colour.
  /// </summary>
  private object FindResource(string key)
  {

@@ -18,11 +18,16 @@ public sealed class AudioManager : IAudioManager
     public AsyncAudioPlayer CreateAsyncPlayer(Stream audioStream) => new(audioStream);
 }
 
-public sealed class AsyncAudioPlayer
+public sealed class AsyncAudioPlayer : IDisposable
 {
     readonly Stream audioStream;
 
     internal AsyncAudioPlayer(Stream audioStream) => this.audioStream = audioStream;
 
     public Task PlayAsync(CancellationToken cancellationToken) => audioStream.CopyToAsync(Stream.Null, cancellationToken);
+
+    // No native player is held here to release.
+    public void Dispose()
+    {
+    }
 }

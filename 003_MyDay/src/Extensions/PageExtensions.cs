@@ -29,7 +29,7 @@ namespace MyDay.Extensions
             // no handler throws.
             bottomSheetDialog.SetContentView(bottomSheetContent.ToPlatform(page.Handler?.MauiContext ?? throw new Exception("MauiContext is null")));
             bottomSheetDialog.DismissWithAnimation = true;
-            bottomSheetDialog.Behavior.State = -1;
+            bottomSheetDialog.Behavior.State = BottomSheetBehavior.StateExpanded;
             bottomSheetDialog.Behavior.SetPeekHeight(10, true);
             bottomSheetDialog.Show();
 #else

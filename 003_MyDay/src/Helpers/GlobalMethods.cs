@@ -27,7 +27,7 @@ namespace MyDay.Helpers
             }
             catch (Exception ex)
             {
-                ex.TrackError();
+                Console.WriteLine(ex.Message);
             }
         }
 

@@ -86,9 +86,9 @@ public class InteractionHelper : IInteractionHelper
 
     public IObservable<Unit> ShowAlert(string msg, string title = "Alert", string okButton = "Ok")
     {
-        return Observable.Create<Unit>(observer =>
+        return Observable.Create<Unit>(async observer =>
         {
-            MainThread.InvokeOnMainThreadAsync(async () =>
+            await MainThread.InvokeOnMainThreadAsync(async () =>
             {
                 await Application.Current.MainPage.DisplayAlert(title, msg, okButton);
 

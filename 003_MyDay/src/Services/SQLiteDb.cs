@@ -62,11 +62,11 @@ namespace MyDay.Services
                 // A table is created only when no mapping for its type is registered yet.
                 if (!Connection.TableMappings.Any(m => m.MappedType.Name == typeof(Todo).Name))
                 {
-                    Connection.CreateTableAsync(typeof(Todo));
+                    Connection.CreateTableAsync(typeof(Todo)).Wait();
                 }
                 if (!Connection.TableMappings.Any(m => m.MappedType.Name == typeof(Step).Name))
                 {
-                    Connection.CreateTableAsync(typeof(Step));
+                    Connection.CreateTableAsync(typeof(Step)).Wait();
                 }
             }
 
@@ -83,7 +83,7 @@ namespace MyDay.Services
         /// </summary>
         public static void ResetConnection()
         {
-            _localDb.Connection.CloseAsync();
+            _localDb.Connection.CloseAsync().Wait();
             var getPath = ApplicationSetting.DBPath;
 
             _localDb.Connection = new SQLiteAsyncConnection(getPath,

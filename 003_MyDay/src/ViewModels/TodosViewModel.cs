@@ -316,7 +316,7 @@ namespace MyDay.ViewModels
                             }
                             if (onlineTodo.CreatedAt is null)
                             {
-                                onlineTodo.CreatedAt = DateTime.UtcNow;
+                                onlineTodo.CreatedAt = DateTime.Now;
                             }
                             if (onlineTodo.CompletedAt is null)
                             {
@@ -649,13 +649,13 @@ namespace MyDay.ViewModels
             {
                 GlobalMethods.TrackError(e);
             }
-            return 1;
+            return 0;
         }
 
         public async Task PlayDing()
         {
-            var stream = await FileSystem.OpenAppPackageFileAsync("ding.mp3");
-            var player = _audioManager.CreateAsyncPlayer(stream);
+            using var stream = await FileSystem.OpenAppPackageFileAsync("ding.mp3");
+            using var player = _audioManager.CreateAsyncPlayer(stream);
             await player.PlayAsync(CancellationToken.None);
         }
         #endregion
@@ -690,7 +690,7 @@ namespace MyDay.ViewModels
 
                     await RestClient.Logout(_sessionService.Data.RefreshToken, _sessionService.Data.AccessToken)
                     .SelectMany(_ => _sessionService.InvalidateSession())
-                    .Do(async _ =>
+                    .SelectMany(_ => Observable.FromAsync(async () =>
                     {
                         AppState.IsLoggedIn = false;
                         UserDisplayName = string.Empty;
@@ -701,7 +701,7 @@ namespace MyDay.ViewModels
                         await SQLiteDb.LocalDb.ResetOfflineCacheData();
                         Todos = [];
                         IsListEmpty = Todos?.Count < 1;
-                    })
+                    }))
                     .CatchAlert(_interactionHelper, (Exception ex) => true)
                     .ObserveOn(RxApp.MainThreadScheduler)
                     .Finally(async () =>

@@ -56,7 +56,8 @@ public class AccountTests(StandIn api)
 
         Assert.Equal(3, pages.Count);
         Assert.Equal("time.png | Turn Time Effective | Create a daily planner and get a hold of your clock", pages[0]);
-        Assert.IsType<Border>(await host.RunAsync(() => indicator.IndicatorTemplate.CreateContent()));
+        var dot = Assert.IsType<Border>(await host.RunAsync(() => indicator.IndicatorTemplate.CreateContent()));
+        Assert.Equal(Color.FromArgb("#00AEAE"), Assert.IsType<SolidColorBrush>(dot.Stroke).Color);
         Assert.Equal(errors, host.Dispatcher.UnhandledExceptions.Count);
     }
 
@@ -144,6 +145,11 @@ public class AccountTests(StandIn api)
             var code = api.WaitFor($"MAIL to {email}:", mark)[^5..];
             await host.Find<Label>(l => l.Text == "Enter OTP");
             await host.Type(code);
+            // The code's field takes the style its numeric check gives a valid code.
+            var codeField = await host.Find<Syncfusion.Maui.Core.SfTextInputLayout>(l => l.Content is Entry e && e.Text == code);
+            var codeCheck = codeField.Behaviors.OfType<CommunityToolkit.Maui.Behaviors.NumericValidationBehavior>().Single();
+            Assert.NotNull(codeCheck.ValidStyle);
+            Assert.Same(codeCheck.ValidStyle, codeField.Style);
             await host.TapContinue();
             await host.Find<Label>(l => l.Text == "Create New Password");
             await host.Type("Renewed2@", "Renewed2@");

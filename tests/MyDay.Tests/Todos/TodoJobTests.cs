@@ -190,7 +190,7 @@ public class TodoJobTests(StandIn api)
         api.WaitFor("POST auth/logout -> 200", mark);
         Assert.False(CoreApp.Instance.GetService<IAppState>().IsLoggedIn);
         Assert.Null(CoreApp.Instance.GetService<ISessionService>().Data);
-        await Until(async () => (await LocalTodos()).Count == 0);
+        Assert.Empty(await LocalTodos());
 
         var user = await ApiUser.SignIn(api, email, Password);
         for (var i = 0; i < 8; i++)
