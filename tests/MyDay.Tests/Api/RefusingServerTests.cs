@@ -3,7 +3,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Reactive.Linq;
 using System.Text;
-using MyDay.Host;
+using MyDay.Tests.App;
 using TORLERO.Core.Exceptions;
 using TORLERO.Core.Models;
 using static MyDay.Tests.Api.AppClient;
@@ -55,12 +55,6 @@ public class RefusingServerTests
 {
     private const string Credentials = "{\"Id\":\"client\",\"Secret\":\"secret\"}";
 
-    private static MyDayHost StartApp(FixedAnswers server)
-    {
-        Environment.SetEnvironmentVariable("MYDAY_Api__BaseUrl", server.BaseUrl);
-        return MyDayHost.Start(Directory.CreateTempSubdirectory("myday-").FullName);
-    }
-
     [Fact]
     public async Task A_signature_still_refused_with_new_credentials_ends_the_call()
     {
@@ -69,7 +63,7 @@ public class RefusingServerTests
             ["auth/client/credentials"] = (200, Credentials),
             ["auth/logout"] = (403, "{\"Message\":\"The request signature is invalid\"}"),
         });
-        using var host = StartApp(server);
+        using var host = AppDriver.StartApp(server.BaseUrl);
 
         await Assert.ThrowsAsync<SignatureInvalidException>(async () =>
             await Client.Execute<string>(HttpMethod.Post, "auth/logout").Timeout(TimeSpan.FromSeconds(10)));
@@ -87,7 +81,7 @@ public class RefusingServerTests
             ["todos"] = (401, ""),
             ["auth/token/refresh"] = (401, ""),
         });
-        using var host = StartApp(server);
+        using var host = AppDriver.StartApp(server.BaseUrl);
         await Session.SetSession(new SessionData("access", "refresh", DateTime.UtcNow.AddHours(1), null));
 
         await Assert.ThrowsAsync<UnauthorizedRequestException>(async () =>

@@ -8,9 +8,12 @@ namespace MyDay.Tests.App;
 public static class AppDriver
 {
     /// <summary>Starts the app on an app-data folder (a fresh one unless given), pointed at the API stand-in.</summary>
-    public static MyDayHost StartApp(this StandIn api, string? appData = null)
+    public static MyDayHost StartApp(this StandIn api, string? appData = null) => StartApp(api.BaseUrl, appData);
+
+    /// <summary>Starts the app on an app-data folder (a fresh one unless given), pointed at the API on baseUrl.</summary>
+    public static MyDayHost StartApp(string baseUrl, string? appData = null)
     {
-        Environment.SetEnvironmentVariable("MYDAY_Api__BaseUrl", api.BaseUrl);
+        Environment.SetEnvironmentVariable("MYDAY_Api__BaseUrl", baseUrl);
         return MyDayHost.Start(appData ?? Directory.CreateTempSubdirectory("myday-").FullName);
     }
 
