@@ -42,7 +42,7 @@ public class AuthSignature
         return string.Join(",", all.OrderBy(item => item));
     }
 
-    public static long GenerateNone()
+    public static long GenerateNonce()
     {
         return DateTimeOffset.Now.ToUnixTimeMilliseconds();
     }

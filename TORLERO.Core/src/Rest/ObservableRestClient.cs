@@ -306,7 +306,7 @@ namespace TORLERO.Core.Rest
 
                 if (ClientId != null)
                 {
-                    request.AddHeader("X-Client-Id", ClientId);
+                    request.AddHeader(AuthSignature.CLIENT_ID_HEADER_KEY, ClientId);
                 }
 
                 if (AccessToken != null)
@@ -317,11 +317,11 @@ namespace TORLERO.Core.Rest
                 if (_signRequired(apiPath))
                 {
                     // generate nonce
-                    var nonce = AuthSignature.GenerateNone().ToString();
+                    var nonce = AuthSignature.GenerateNonce().ToString();
                     var signature = AuthSignature.CreateSignature(apiPath, requestParams, requestBody, nonce, ClientId, ClientSecret);
 
-                    request.AddHeader("X-Request-Nonce", nonce);
-                    request.AddHeader("X-Client-Signature", signature);
+                    request.AddHeader(AuthSignature.REQUEST_NONCE_HEADER_KEY, nonce);
+                    request.AddHeader(AuthSignature.CLIENT_SIGNATURE_HEADER_KEY, signature);
                 }
 
                 if (!_hostService.IsHostReachable(_restClient.BaseUrl.ToString()))

@@ -32,7 +32,7 @@ public class AuthSignatureTests
     {
         var now = DateTimeOffset.Now;
 
-        Assert.True(AuthSignature.IsValidNonce(AuthSignature.GenerateNone()));
+        Assert.True(AuthSignature.IsValidNonce(AuthSignature.GenerateNonce()));
         Assert.False(AuthSignature.IsValidNonce(now.AddMinutes(-10).ToUnixTimeMilliseconds()));
         Assert.False(AuthSignature.IsValidNonce(now.AddMinutes(1).ToUnixTimeMilliseconds()));
     }
