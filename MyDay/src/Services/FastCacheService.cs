@@ -9,19 +9,19 @@ public class FastCacheService : IFastCacheService
 {
     public FastCacheService() { }
 
-    public bool GetBoolean(string key, bool defult)
+    public bool GetBoolean(string key, bool defaultValue)
     {
-        return Preferences.Get(key, defult);
+        return Preferences.Get(key, defaultValue);
     }
 
-    public float GetFloat(string key, float defult)
+    public float GetFloat(string key, float defaultValue)
     {
-        return Preferences.Get(key, defult);
+        return Preferences.Get(key, defaultValue);
     }
 
-    public int GetInt(string key, int defult)
+    public int GetInt(string key, int defaultValue)
     {
-        return Preferences.Get(key, defult);
+        return Preferences.Get(key, defaultValue);
     }
 
     public T GetObject<T>(string key)
@@ -34,9 +34,9 @@ public class FastCacheService : IFastCacheService
         return JsonConvert.DeserializeObject<T>(val);
     }
 
-    public string GetString(string key, string defult)
+    public string GetString(string key, string defaultValue)
     {
-        return Preferences.Get(key, defult);
+        return Preferences.Get(key, defaultValue);
     }
 
     public void PutBoolean(string key, bool value)

@@ -2,13 +2,13 @@ namespace TORLERO.Core.Contracts;
 
 public interface IFastCacheService
 {
-    bool GetBoolean(string key, bool defult);
+    bool GetBoolean(string key, bool defaultValue);
 
-    int GetInt(string key, int defult);
+    int GetInt(string key, int defaultValue);
 
-    float GetFloat(string key, float defult);
+    float GetFloat(string key, float defaultValue);
 
-    string GetString(string key, string defult);
+    string GetString(string key, string defaultValue);
     
     T GetObject<T>(string key);
     
