@@ -25,8 +25,7 @@ public static class RestClientExtensions
 {
     public static IObservable<LoginTokenResponse> Login(this ErrorHandledRestClient restClient,  LoginDto loginRequest)
     {
-            var observable = restClient.Post<LoginTokenResponse>("auth/login", loginRequest);
-            return observable;
+            return restClient.Post<LoginTokenResponse>("auth/login", loginRequest);
     }
     
     public static IObservable<LoginTokenResponse> SignupAndLogin(this ErrorHandledRestClient restClient,  SignupDto signupRequest)

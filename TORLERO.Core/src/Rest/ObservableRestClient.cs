@@ -181,10 +181,9 @@ namespace TORLERO.Core.Rest
                     // get seconds from retry
                     if (ex != null)
                     {
-                        var tmrEx = (TooManyRequestException)ex;
-                        if (tmrEx.RetryAfter != null)
+                        if (ex.RetryAfter != null)
                         {
-                            seconds = ((int)tmrEx.RetryAfter.Value.TotalSeconds) + 1;
+                            seconds = ((int)ex.RetryAfter.Value.TotalSeconds) + 1;
                         }
                         else
                         {

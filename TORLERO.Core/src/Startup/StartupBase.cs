@@ -21,8 +21,7 @@ namespace TORLERO.Core.Startup
             IConfigurationBuilder builder = new ConfigurationBuilder()
                     .AddJsonStream(stream);
 
-            IConfigurationRoot configurationBuilder = builder.Build();
-            return configurationBuilder;
+            return builder.Build();
         }
 
         public virtual void ConfigureServices(IServiceCollection services)
