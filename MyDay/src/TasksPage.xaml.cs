@@ -32,9 +32,9 @@ public partial class TasksPage : ContentPage
 	{
 		if (await DisplayAlert("Remove the Task", "Are you sure you want to delete this task permanently?", "Confirm", "Cancel"))
 		{
-			if (sender is SwipeItemView swipedItem && swipedItem.BindingContext is string message)
+			if (sender is SwipeItemView swipedItem && swipedItem.BindingContext is string taskTitle)
 			{
-				tasksVM.Tasks.Remove(message);
+				tasksVM.Tasks.Remove(taskTitle);
 			}
 		}
 	}
@@ -66,9 +66,9 @@ public partial class TasksPage : ContentPage
 	void CreateTaskBottomSheetBtn_Clicked(object sender, EventArgs e)
 	{
 		this.HideBottomSheet();
-		if (tasksVM.NewTask is string message)
+		if (tasksVM.NewTask is string taskTitle)
 		{
-			tasksVM.Tasks.Insert(0, message);
+			tasksVM.Tasks.Insert(0, taskTitle);
 			tasksVM.NewTask = string.Empty;
 			TasksCollectionView.ScrollTo(0);
 		}

@@ -11,10 +11,10 @@ public partial class WelcomePage : ContentPage
 {
     private Grid LoadVerificationCodeTemplate()
     {
-        var contentForView = new Grid();
-        contentForView.Padding = new Thickness(24d);
-        contentForView.BackgroundColor = (Color)FindTemplateResource("PrimaryBG");
-        contentForView.Style = (Style)FindTemplateResource("BottomSheetDialogGridStyle");
+        var sheetGrid = new Grid();
+        sheetGrid.Padding = new Thickness(24d);
+        sheetGrid.BackgroundColor = (Color)FindTemplateResource("PrimaryBG");
+        sheetGrid.Style = (Style)FindTemplateResource("BottomSheetDialogGridStyle");
 
         var layoutGrid = new Grid();
         layoutGrid.RowDefinitions = new RowDefinitionCollection(
@@ -22,13 +22,13 @@ public partial class WelcomePage : ContentPage
             new RowDefinition(new GridLength(16d)),
             new RowDefinition(GridLength.Star));
 
-        var __backButton = new ImageButton();
-        __backButton.Clicked += GoBackToForgotPass;
-        __backButton.HeightRequest = 20d;
-        __backButton.HorizontalOptions = LayoutOptions.Start;
-        __backButton.Source = ImageSource.FromFile("back_red.png");
-        __backButton.VerticalOptions = LayoutOptions.Start;
-        layoutGrid.Children.Add(__backButton);
+        var backButton = new ImageButton();
+        backButton.Clicked += GoBackToForgotPass;
+        backButton.HeightRequest = 20d;
+        backButton.HorizontalOptions = LayoutOptions.Start;
+        backButton.Source = ImageSource.FromFile("back_red.png");
+        backButton.VerticalOptions = LayoutOptions.Start;
+        layoutGrid.Children.Add(backButton);
 
         var content = new VerticalStackLayout();
         Grid.SetRow(content, 2);
@@ -54,40 +54,40 @@ public partial class WelcomePage : ContentPage
         otpInfoLabel.FontFamily = (string)FindTemplateResource("HVMedium");
         otpInfoLabel.FontSize = Device.GetNamedSize(NamedSize.Caption, otpInfoLabel.GetType());
         var formattedString = new FormattedString();
-        var span = new Span();
-        span.Text = "Enter 4 Digit code sent to ";
-        formattedString.Spans.Add(span);
-        var span1 = new Span();
-        span1.SetBinding(Span.TextProperty, new Binding
+        var codeSentSpan = new Span();
+        codeSentSpan.Text = "Enter 4 Digit code sent to ";
+        formattedString.Spans.Add(codeSentSpan);
+        var emailSpan = new Span();
+        emailSpan.SetBinding(Span.TextProperty, new Binding
         {
             Mode = BindingMode.OneWay,
             StringFormat = "{0}",
             Path = "RecoveryVM.Email"
         });
-        span1.TextColor = (Color)FindTemplateResource("PrimaryGreenColor");
-        formattedString.Spans.Add(span1);
+        emailSpan.TextColor = (Color)FindTemplateResource("PrimaryGreenColor");
+        formattedString.Spans.Add(emailSpan);
         otpInfoLabel.FormattedText = formattedString;
         otpValidationLayout.Children.Add(otpInfoLabel);
         content.Children.Add(otpValidationLayout);
 
-        var otpValidation = new SfTextInputLayout();
-        otpValidation.ContainerBackground = new SolidColorBrush((Color)FindTemplateResource("InputLayoutBGColor"));
-        otpValidation.ContainerType = ContainerType.Filled;
-        otpValidation.FocusedStrokeThickness = 0d;
-        otpValidation.SetBinding(SfTextInputLayout.HasErrorProperty, new Binding
+        var codeInputLayout = new SfTextInputLayout();
+        codeInputLayout.ContainerBackground = new SolidColorBrush((Color)FindTemplateResource("InputLayoutBGColor"));
+        codeInputLayout.ContainerType = ContainerType.Filled;
+        codeInputLayout.FocusedStrokeThickness = 0d;
+        codeInputLayout.SetBinding(SfTextInputLayout.HasErrorProperty, new Binding
         {
             Mode = BindingMode.TwoWay,
             Path = "RecoveryVM.IsCodeError"
         });
-        otpValidation.OutlineCornerRadius = 8d;
-        otpValidation.Stroke = Colors.Transparent;
-        otpValidation.UnfocusedStrokeThickness = 0d;
+        codeInputLayout.OutlineCornerRadius = 8d;
+        codeInputLayout.Stroke = Colors.Transparent;
+        codeInputLayout.UnfocusedStrokeThickness = 0d;
         var labelStyle = new LabelStyle();
         labelStyle.TextColor = Colors.White;
-        otpValidation.HintLabelStyle = labelStyle;
+        codeInputLayout.HintLabelStyle = labelStyle;
         var errorLabelStyle = new LabelStyle();
         errorLabelStyle.TextColor = (Color)FindTemplateResource("TextDangerColor");
-        otpValidation.ErrorLabelStyle = errorLabelStyle;
+        codeInputLayout.ErrorLabelStyle = errorLabelStyle;
 
         var numericValidationBehavior = new NumericValidationBehavior();
         numericValidationBehavior.Flags = ValidationFlags.ValidateOnValueChanged;
@@ -100,24 +100,24 @@ public partial class WelcomePage : ContentPage
             Mode = BindingMode.TwoWay,
             Path = "RecoveryVM.Code"
         });
-        otpValidation.Behaviors.Add(numericValidationBehavior);
+        codeInputLayout.Behaviors.Add(numericValidationBehavior);
 
-        var content1 = new Entry();
-        content1.SetValue(Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific.Entry.CursorColorProperty, FindTemplateResource("SecondaryGreenColor"));
-        content1.CharacterSpacing = 8d;
-        content1.FontSize = Device.GetNamedSize(NamedSize.Subtitle, content1.GetType());
-        content1.IsSpellCheckEnabled = false;
-        content1.Keyboard = Keyboard.Numeric;
-        content1.MaxLength = 5;
-        content1.SetBinding(Entry.TextProperty, new Binding
+        var codeEntry = new Entry();
+        codeEntry.SetValue(Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific.Entry.CursorColorProperty, FindTemplateResource("SecondaryGreenColor"));
+        codeEntry.CharacterSpacing = 8d;
+        codeEntry.FontSize = Device.GetNamedSize(NamedSize.Subtitle, codeEntry.GetType());
+        codeEntry.IsSpellCheckEnabled = false;
+        codeEntry.Keyboard = Keyboard.Numeric;
+        codeEntry.MaxLength = 5;
+        codeEntry.SetBinding(Entry.TextProperty, new Binding
         {
             Mode = BindingMode.TwoWay,
             Path = "RecoveryVM.Code"
         });
-        content1.TextChanged += ValidateCode;
-        content1.TextColor = Colors.White;
-        otpValidation.Content = content1;
-        content.Children.Add(otpValidation);
+        codeEntry.TextChanged += ValidateCode;
+        codeEntry.TextColor = Colors.White;
+        codeInputLayout.Content = codeEntry;
+        content.Children.Add(codeInputLayout);
 
         var otpLoader = new HorizontalStackLayout();
         otpLoader.Spacing = 8d;
@@ -146,8 +146,8 @@ public partial class WelcomePage : ContentPage
         content.Children.Add(verifyResetCodeBtn);
 
         layoutGrid.Children.Add(content);
-        contentForView.Children.Add(layoutGrid);
-        return contentForView;
+        sheetGrid.Children.Add(layoutGrid);
+        return sheetGrid;
     }
 
     private object FindTemplateResource(string key)

@@ -19,8 +19,8 @@ namespace MyDay;
 
 		private void InitializeComponent()
 		{
-			SignupBottomSheetTemplate = new DataTemplate(new bx { root = this }.LoadDataTemplate);
-			LoginBottomSheetTemplate = new DataTemplate(new bz { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+			SignupBottomSheetTemplate = new DataTemplate(new SignupSheetLoader { root = this }.LoadDataTemplate);
+			LoginBottomSheetTemplate = new DataTemplate(new LoginSheetLoader { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
 			ForgotPasswordBottomSheetTemplate = CreatePasswordRecoveryTemplate();
 			CodeVerificationBottomSheetTemplate = new DataTemplate(LoadVerificationCodeTemplate);
 			NewPasswordBottomSheetTemplate = new DataTemplate(LoadNewPasswordTemplate);

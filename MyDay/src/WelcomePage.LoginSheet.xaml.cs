@@ -8,7 +8,7 @@ namespace MyDay;
 
     public partial class WelcomePage : global::Microsoft.Maui.Controls.ContentPage
     {
-    private sealed partial class bz
+    private sealed partial class LoginSheetLoader
     {
         internal WelcomePage root;
         internal object[] parentValues;

@@ -11,9 +11,9 @@ namespace MyDay.Helpers
             try
             {
                 var isAnalyticsEnabled = await AppCenter.IsEnabledAsync();
-                var isCrashesMeterEnabled = await Crashes.IsEnabledAsync();
+                var isCrashesEnabled = await Crashes.IsEnabledAsync();
                 var isNetworkConnected = AppCenter.IsNetworkRequestsAllowed;
-                if (isAnalyticsEnabled && isCrashesMeterEnabled && isNetworkConnected)
+                if (isAnalyticsEnabled && isCrashesEnabled && isNetworkConnected)
                 {
                     Dictionary<string, string> dict = new()
                     {

@@ -84,9 +84,9 @@ namespace MyDay.Services
         public static void ResetConnection()
         {
             _localDb.Connection.CloseAsync().Wait();
-            var getPath = ApplicationSetting.DBPath;
+            var dbPath = ApplicationSetting.DBPath;
 
-            _localDb.Connection = new SQLiteAsyncConnection(getPath,
+            _localDb.Connection = new SQLiteAsyncConnection(dbPath,
                 SQLiteOpenFlags.Create |
                 SQLiteOpenFlags.FullMutex |
                 SQLiteOpenFlags.SharedCache |

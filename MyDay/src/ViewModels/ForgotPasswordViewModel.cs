@@ -146,7 +146,7 @@ namespace MyDay.ViewModels
 
             if (_connectivity.NetworkAccess == NetworkAccess.Internet)
             {
-                var submitPasswordReset = RestClient
+                var submitPasswordChange = RestClient
                     .Post<string>("auth/password/change/confirm", new ConfirmPasswordChangeRequest
                     {
                         Email = Email,
@@ -155,7 +155,7 @@ namespace MyDay.ViewModels
                     })
                     .Select(_ => Unit.Default);
 
-                return submitPasswordReset
+                return submitPasswordChange
                     .CatchAlert();
             }
 

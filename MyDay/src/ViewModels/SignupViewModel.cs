@@ -92,7 +92,7 @@ namespace MyDay.ViewModels
             {
                 // Switch flattens the SetSession observable, so the Do below runs only after the
                 // session is stored and _sessionService.Data is filled.
-                var obj = RestClient.SignupAndLogin( new SignupDto
+                var signup = RestClient.SignupAndLogin( new SignupDto
                 {
                     Name = Name!,
                     Email = Email!,
@@ -110,7 +110,7 @@ namespace MyDay.ViewModels
                         Preferences.Set("username_key", _sessionService.Data.UserInfo.Name);
                     });
 
-                    return obj
+                    return signup
                         .Do(_ => DataRepoHelper.ClearCache())
                         .Finally(() =>
                         {

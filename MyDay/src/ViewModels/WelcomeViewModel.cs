@@ -16,7 +16,7 @@ public partial class WelcomeViewModel : ViewModelBase
     [ObservableProperty] ObservableCollection<IntroModel> introPages;
     [ObservableProperty] bool isSignupFirstTabVisible = true;
 
-    public WelcomeViewModel(SignupViewModel signupVM, LoginViewModel loginVM, ForgotPasswordViewModel recoveryVM, Microsoft.Maui.Dispatching.IDispatcher dispacher) : base(dispacher)
+    public WelcomeViewModel(SignupViewModel signupVM, LoginViewModel loginVM, ForgotPasswordViewModel recoveryVM, Microsoft.Maui.Dispatching.IDispatcher dispatcher) : base(dispatcher)
     {
         SignupVM = signupVM;
         LoginVM = loginVM;
