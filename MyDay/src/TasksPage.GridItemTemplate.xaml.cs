@@ -108,12 +108,11 @@ public partial class TasksPage : ContentPage
 			Content = grid
 		};
 
-		var swipeView = new SwipeView
+		return new SwipeView
 		{
 			RightItems = rightItems,
 			Content = card
 		};
-		return swipeView;
 	}
 
 	private string GetFontResource(string key)

@@ -11,7 +11,7 @@ namespace MyDay;
 
 public partial class WelcomePage : ContentPage
 {
-	private sealed partial class bx
+	private sealed partial class SignupSheetLoader
 	{
 		internal WelcomePage root;
 
@@ -328,7 +328,7 @@ public partial class WelcomePage : ContentPage
 			Grid.SetRow(secondTab, 1);
 			secondTab.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsSignupFirstTabVisible", BindingMode.OneWay, (IValueConverter)FindResource("InvertBoolConverter")));
 
-			Grid grid = new Grid
+			return new Grid
 			{
 				Padding = new Thickness(24.0),
 				BackgroundColor = (Color)FindResource("PrimaryBG"),
@@ -342,7 +342,6 @@ public partial class WelcomePage : ContentPage
 					secondTab
 				}
 			};
-			return grid;
 		}
 
 		private object FindResource(string key)

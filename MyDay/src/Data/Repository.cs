@@ -41,8 +41,7 @@ namespace MyDay.Data
         {
             try
             {
-                var task = await _db.FindAsync<T>(id);
-                return task;
+                return await _db.FindAsync<T>(id);
             }
             catch (Exception exception)
             {
@@ -57,63 +56,53 @@ namespace MyDay.Data
 
         public async Task<T> Get(string id)
         {
-            var task = await _db.FindAsync<T>(id);
-            return task;
+            return await _db.FindAsync<T>(id);
         }
 
         public async Task<T> Get(Expression<Func<T, bool>> predicate)
         {
-            var task = await _db.FindAsync<T>(predicate);
-            return task;
+            return await _db.FindAsync<T>(predicate);
         }
 
         public async Task<int> Insert(T entity)
         {
-            var task = await _db.InsertAsync(entity);
-            return task;
+            return await _db.InsertAsync(entity);
         }
         public async Task<int> Update(T entity)
         {
-            var task = await _db.UpdateAsync(entity);
-            return task;
+            return await _db.UpdateAsync(entity);
         }
 
         public async Task<int> Delete(T entity)
         {
-            var task = await _db.DeleteAsync(entity);
-            return task;
+            return await _db.DeleteAsync(entity);
         }
 
         public async Task<List<T>> Get(string sql, params object[] args)
         {
-            var task = await _db.QueryAsync<T>(sql, args);
-            return task;
+            return await _db.QueryAsync<T>(sql, args);
         }
 
         public async Task<int> InsertAll (System.Collections.IEnumerable entities)
         {
-            var task = await _db.InsertAllAsync(entities, true);
-            return task;
+            return await _db.InsertAllAsync(entities, true);
         }
 
         public async Task<int> UpdateAll(System.Collections.IEnumerable entities)
         {
-            var task = await _db.UpdateAllAsync(entities, true);
-            return task;
+            return await _db.UpdateAllAsync(entities, true);
         }
 
         public async Task<int> InsertOrReplaceAsync(T entity)
         {
-            var task = await _db.InsertOrReplaceAsync(entity);
-            return task;
+            return await _db.InsertOrReplaceAsync(entity);
         }
 
         public Task<int> ExecuteAsync(string query, params object[] args)
         {
             try
             {
-                var task = _db.ExecuteAsync(query, args);
-                return task;
+                return _db.ExecuteAsync(query, args);
             }
             catch (Exception exception)
             {

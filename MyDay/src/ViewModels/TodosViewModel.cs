@@ -272,7 +272,7 @@ namespace MyDay.ViewModels
             {
                 if(isBackgroundWork)
                 {
-                    var offlineTodos = await LoadOfflineTasks();
+                    await LoadOfflineTasks();
                 }
 
                 IsBusy = isBackgroundWork == false;
@@ -306,13 +306,11 @@ namespace MyDay.ViewModels
                         {
                             if (onlineTodo.CreatedAt != null)
                             {
-                                var dateTime = onlineTodo.CreatedAt;
-                                onlineTodo.CreatedAt = dateTime.Value.ToLocalTime();
+                                onlineTodo.CreatedAt = onlineTodo.CreatedAt.Value.ToLocalTime();
                             }
                             if (onlineTodo.CompletedAt != null)
                             {
-                                var dateTime = onlineTodo.CompletedAt;
-                                onlineTodo.CompletedAt = dateTime.Value.ToLocalTime();
+                                onlineTodo.CompletedAt = onlineTodo.CompletedAt.Value.ToLocalTime();
                             }
                             if (onlineTodo.CreatedAt is null)
                             {
@@ -360,9 +358,7 @@ namespace MyDay.ViewModels
                         }
 
                         // insert steps
-                        var tSteps = onlineTodo.Steps;
-
-                        foreach (var step in tSteps)
+                        foreach (var step in onlineTodo.Steps)
                         {
                             if (step.StepId == Guid.Empty)
                             {
@@ -421,9 +417,9 @@ namespace MyDay.ViewModels
 
                         var updatedTodo = onlineTodos.FirstOrDefault(x => x.TodoId == offlineTodo.TodoId);
 
-                        var lDateTime = updatedTodo?.UpdatedAt?.ToLocalTime();
+                        var onlineUpdatedAt = updatedTodo?.UpdatedAt?.ToLocalTime();
 
-                        if (updatedTodo != null && lDateTime < offlineTodo.UpdatedAt)
+                        if (updatedTodo != null && onlineUpdatedAt < offlineTodo.UpdatedAt)
                         {
                             _manager.CreateOrUpdate(offlineTodo, false).Subscribe();
                             continue;
@@ -475,11 +471,9 @@ namespace MyDay.ViewModels
                 if (string.IsNullOrWhiteSpace(NewTodo?.Title))
                     return;
 
-                Guid guid = Guid.NewGuid();
-
                 var newTodo = new Todo
                 {
-                    TodoId = guid,
+                    TodoId = Guid.NewGuid(),
                     Title = NewTodo?.Title,
                     IsCompleted = false,
                     Notes = string.Empty,
@@ -590,9 +584,9 @@ namespace MyDay.ViewModels
 			{
 				if (!string.IsNullOrEmpty(EditTodo?.Title))
 				{
-					var retVal = Todos.FirstOrDefault(x => x.TodoId == EditTodo?.TodoId);
+					var existingTodo = Todos.FirstOrDefault(x => x.TodoId == EditTodo?.TodoId);
 					EditTodo.UpdatedAt = DateTime.Now;
-					Todos.ReplaceOrAdd(retVal, EditTodo);
+					Todos.ReplaceOrAdd(existingTodo, EditTodo);
 
 					if (EditTodo.Id != 0)
 					{
@@ -633,9 +627,9 @@ namespace MyDay.ViewModels
 
                 todo.IsDeleted = true;
 
-                var dToDo = await _todoRepo.Get(t => t.TodoId == todo.TodoId);
-                dToDo.IsDeleted = true;
-                int retVal = await _todoRepo.Update(dToDo);
+                var storedTodo = await _todoRepo.Get(t => t.TodoId == todo.TodoId);
+                storedTodo.IsDeleted = true;
+                int retVal = await _todoRepo.Update(storedTodo);
 
                 if (AppState.IsLoggedIn && _connectivity.NetworkAccess == NetworkAccess.Internet)
                 {
@@ -796,18 +790,18 @@ namespace MyDay.ViewModels
 
 		private string GetDayTimeName()
         {
-            var ts = DateTime.Now;
+            var now = DateTime.Now;
 
-            if (ts >= _settingsService.DaytimeMidnightBegin && ts < _settingsService.DaytimeAfternoonBegin)
+            if (now >= _settingsService.DaytimeMidnightBegin && now < _settingsService.DaytimeAfternoonBegin)
                 return "Good Morning";
 
-            if (ts >= _settingsService.DaytimeAfternoonBegin && ts < _settingsService.DaytimeEveningBegin)
+            if (now >= _settingsService.DaytimeAfternoonBegin && now < _settingsService.DaytimeEveningBegin)
                 return "Good Afternoon";
 
-            if (ts >= _settingsService.DaytimeEveningBegin && ts < _settingsService.DaytimeNightBegin)
+            if (now >= _settingsService.DaytimeEveningBegin && now < _settingsService.DaytimeNightBegin)
                 return "Good Evening";
 
-            if (ts >= _settingsService.DaytimeNightBegin || ts < _settingsService.DaytimeMidnightBegin)
+            if (now >= _settingsService.DaytimeNightBegin || now < _settingsService.DaytimeMidnightBegin)
                 return "Sleep Well";
 
             var name = global::Microsoft.Maui.Storage.Preferences.Get("username_key", _sessionService.Data.UserInfo?.Name).Split(' ');
@@ -820,18 +814,18 @@ namespace MyDay.ViewModels
 
         private string GetDayTimeIcon()
         {
-            var ts = DateTime.Now;
+            var now = DateTime.Now;
 
-            if (ts >= _settingsService.DaytimeMidnightBegin && ts < _settingsService.DaytimeAfternoonBegin)
+            if (now >= _settingsService.DaytimeMidnightBegin && now < _settingsService.DaytimeAfternoonBegin)
                 return "morning.png";
 
-            if (ts >= _settingsService.DaytimeAfternoonBegin && ts < _settingsService.DaytimeEveningBegin)
+            if (now >= _settingsService.DaytimeAfternoonBegin && now < _settingsService.DaytimeEveningBegin)
                 return "noon.png";
 
-            if (ts >= _settingsService.DaytimeEveningBegin && ts < _settingsService.DaytimeNightBegin)
+            if (now >= _settingsService.DaytimeEveningBegin && now < _settingsService.DaytimeNightBegin)
                 return "evening.png";
 
-            if (ts >= _settingsService.DaytimeNightBegin || ts < _settingsService.DaytimeMidnightBegin)
+            if (now >= _settingsService.DaytimeNightBegin || now < _settingsService.DaytimeMidnightBegin)
                 return "night.png";
 
             var name = global::Microsoft.Maui.Storage.Preferences.Get("username_key", _sessionService.Data.UserInfo?.Name).Split(' ');
