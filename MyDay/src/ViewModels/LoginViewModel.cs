@@ -17,6 +17,7 @@ using Microsoft.Maui.Storage;
 using MyDay.Data;
 using MyDay.Helpers;
 using MyDay.ViewModels.Base;
+using MyDay.Constants;
 
 namespace MyDay.ViewModels
 {
@@ -82,14 +83,14 @@ namespace MyDay.ViewModels
                         Email = string.Empty;
                         Password = string.Empty;
 
-                        Preferences.Set("username_key", _sessionService.Data!.UserInfo.Name);
+                        Preferences.Set(KeyStrings.username_key, _sessionService.Data!.UserInfo.Name);
                     });
 
                 // Finally fires on completion, error or disposal, so SyncAndCache is sent even
                 // when sign-in fails. It sits before CatchAlert, so it follows the inner sequence.
                 return login
                     .Do(_ => DataRepoHelper.ClearCache())
-                    .Finally(() => MessagingCenter.Instance.Send(this, "SyncAndCache"))
+                    .Finally(() => MessagingCenter.Instance.Send(this, MessageStrings.SYNC_AND_CACHE))
                     .CatchAlert();
             }
 

@@ -16,6 +16,7 @@ using MyDay.ViewModels.Base;
 using ReactiveUI;
 using Syncfusion.Maui.Core;
 using System.ComponentModel.DataAnnotations;
+using MyDay.Constants;
 
 namespace MyDay.ViewModels
 {
@@ -107,14 +108,14 @@ namespace MyDay.ViewModels
                         Name = string.Empty;
                         Email = string.Empty;
                         Password = string.Empty;
-                        Preferences.Set("username_key", _sessionService.Data.UserInfo.Name);
+                        Preferences.Set(KeyStrings.username_key, _sessionService.Data.UserInfo.Name);
                     });
 
                     return signup
                         .Do(_ => DataRepoHelper.ClearCache())
                         .Finally(() =>
                         {
-                            MessagingCenter.Instance.Send(this, "SyncAndCache");
+                            MessagingCenter.Instance.Send(this, MessageStrings.SYNC_AND_CACHE);
                         })
                     .Do(_ =>
                     {

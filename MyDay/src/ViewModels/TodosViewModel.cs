@@ -6,6 +6,7 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Api.DTO.Requests;
 using Plugin.Maui.Audio;
+using MyDay.Constants;
 
 namespace MyDay.ViewModels
 {
@@ -94,7 +95,7 @@ namespace MyDay.ViewModels
         {
             get
             {
-                var type = global::Microsoft.Maui.Storage.Preferences.Default.Get("sortby_key", string.Empty);
+                var type = global::Microsoft.Maui.Storage.Preferences.Default.Get(KeyStrings.sortby_key, string.Empty);
 
                 if (!string.IsNullOrEmpty(type))
                 {
@@ -105,7 +106,7 @@ namespace MyDay.ViewModels
             }
             set
             {
-                global::Microsoft.Maui.Storage.Preferences.Default.Set("sortby_key", value.ToString());
+                global::Microsoft.Maui.Storage.Preferences.Default.Set(KeyStrings.sortby_key, value.ToString());
 
                 SetProperty(ref _selectedSortType, value);
             }
@@ -114,7 +115,7 @@ namespace MyDay.ViewModels
         {
             get
             {
-                var type = global::Microsoft.Maui.Storage.Preferences.Default.Get("sortdirection_key", string.Empty);
+                var type = global::Microsoft.Maui.Storage.Preferences.Default.Get(KeyStrings.sortdirection_key, string.Empty);
 
                 if (!string.IsNullOrEmpty(type))
                 {
@@ -125,7 +126,7 @@ namespace MyDay.ViewModels
             }
             set
             {
-                global::Microsoft.Maui.Storage.Preferences.Default.Set("sortdirection_key", value.ToString());
+                global::Microsoft.Maui.Storage.Preferences.Default.Set(KeyStrings.sortdirection_key, value.ToString());
 
                 SetProperty(ref _selectedSortDirection, value);
             }
@@ -173,9 +174,9 @@ namespace MyDay.ViewModels
                 SortByEnum.Title
             };
 
-            MessagingCenter.Instance.Subscribe<SignupViewModel>(this, "SyncAndCache", async (vm) => await SyncAndCache());
-            MessagingCenter.Instance.Subscribe<LoginViewModel>(this, "SyncAndCache", async (vm) => await SyncAndCache());
-            MessagingCenter.Instance.Subscribe<TodosPage>(this, "SyncAndCache", async (vm) => await SyncAndCache(true));
+            MessagingCenter.Instance.Subscribe<SignupViewModel>(this, MessageStrings.SYNC_AND_CACHE, async (vm) => await SyncAndCache());
+            MessagingCenter.Instance.Subscribe<LoginViewModel>(this, MessageStrings.SYNC_AND_CACHE, async (vm) => await SyncAndCache());
+            MessagingCenter.Instance.Subscribe<TodosPage>(this, MessageStrings.SYNC_AND_CACHE, async (vm) => await SyncAndCache(true));
         }
 		
 
@@ -690,8 +691,8 @@ namespace MyDay.ViewModels
                         UserDisplayName = string.Empty;
                         UserEmail = string.Empty;
                         DataRepoHelper.ClearCache();
-                        global::Microsoft.Maui.Storage.Preferences.Remove("appLatestLaunchDate_key");
-                        global::Microsoft.Maui.Storage.Preferences.Remove("username_key");
+                        global::Microsoft.Maui.Storage.Preferences.Remove(DeviceHelper.appLatestLaunchDate_key);
+                        global::Microsoft.Maui.Storage.Preferences.Remove(KeyStrings.username_key);
                         await SQLiteDb.LocalDb.ResetOfflineCacheData();
                         Todos = [];
                         IsListEmpty = Todos?.Count < 1;
@@ -750,7 +751,7 @@ namespace MyDay.ViewModels
                 {
                     if (isDeleted && _connectivity.NetworkAccess == NetworkAccess.Internet)
                     {
-                        GlobalMethods.TrackEvent("Accounts Delete");
+                        GlobalMethods.TrackEvent(MessageStrings.ACCOUNTS_DELETED);
                         Logout();
                     }
                 });
@@ -773,7 +774,7 @@ namespace MyDay.ViewModels
 
                 if (DeviceHelper.IsFirstLaunchOfTheDay())
                 {
-                    var fullName = global::Microsoft.Maui.Storage.Preferences.Get("username_key", _sessionService.Data.UserInfo?.Name).Split(' ');
+                    var fullName = global::Microsoft.Maui.Storage.Preferences.Get(KeyStrings.username_key, _sessionService.Data.UserInfo?.Name).Split(' ');
 
                     GreetingText = fullName.Length >= 3 ? "Hi, " + fullName[0] + " " + fullName[1] : "Hi, " + fullName[0];
 
@@ -793,18 +794,18 @@ namespace MyDay.ViewModels
             var now = DateTime.Now;
 
             if (now >= _settingsService.DaytimeMidnightBegin && now < _settingsService.DaytimeAfternoonBegin)
-                return "Good Morning";
+                return Greetings.DAYTIME_MORNING;
 
             if (now >= _settingsService.DaytimeAfternoonBegin && now < _settingsService.DaytimeEveningBegin)
-                return "Good Afternoon";
+                return Greetings.DAYTIME_AFTERNOON;
 
             if (now >= _settingsService.DaytimeEveningBegin && now < _settingsService.DaytimeNightBegin)
-                return "Good Evening";
+                return Greetings.DAYTIME_EVENING;
 
             if (now >= _settingsService.DaytimeNightBegin || now < _settingsService.DaytimeMidnightBegin)
-                return "Sleep Well";
+                return Greetings.DAYTIME_SLEEP;
 
-            var name = global::Microsoft.Maui.Storage.Preferences.Get("username_key", _sessionService.Data.UserInfo?.Name).Split(' ');
+            var name = global::Microsoft.Maui.Storage.Preferences.Get(KeyStrings.username_key, _sessionService.Data.UserInfo?.Name).Split(' ');
 
             if (name.Length < 3)
                 return "Hi, " + name[0];
@@ -817,18 +818,18 @@ namespace MyDay.ViewModels
             var now = DateTime.Now;
 
             if (now >= _settingsService.DaytimeMidnightBegin && now < _settingsService.DaytimeAfternoonBegin)
-                return "morning.png";
+                return ConstantStrings.MorningIcon;
 
             if (now >= _settingsService.DaytimeAfternoonBegin && now < _settingsService.DaytimeEveningBegin)
-                return "noon.png";
+                return ConstantStrings.NoonIcon;
 
             if (now >= _settingsService.DaytimeEveningBegin && now < _settingsService.DaytimeNightBegin)
-                return "evening.png";
+                return ConstantStrings.EveningIcon;
 
             if (now >= _settingsService.DaytimeNightBegin || now < _settingsService.DaytimeMidnightBegin)
-                return "night.png";
+                return ConstantStrings.NightIcon;
 
-            var name = global::Microsoft.Maui.Storage.Preferences.Get("username_key", _sessionService.Data.UserInfo?.Name).Split(' ');
+            var name = global::Microsoft.Maui.Storage.Preferences.Get(KeyStrings.username_key, _sessionService.Data.UserInfo?.Name).Split(' ');
 
             if (name.Length < 3)
                 return "Hi, " + name[0];

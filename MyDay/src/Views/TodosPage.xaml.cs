@@ -2,6 +2,7 @@ using System.Reactive.Linq;
 using TORLERO.Core.Extensions;
 using System.Collections.ObjectModel;
 using MyDay.Models;
+using MyDay.Constants;
 
 namespace MyDay.Views;
 
@@ -13,7 +14,7 @@ public partial class TodosPage
 
         // Local todos first; a logged-in user's are then merged with the API by TodosViewModel.
         if (ViewModel.AppState.IsLoggedIn)
-            MessagingCenter.Instance.Send(this, "SyncAndCache");
+            MessagingCenter.Instance.Send(this, MessageStrings.SYNC_AND_CACHE);
         else
             await ViewModel.LoadOfflineTasks(true);
     }
